@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no fields or methods.
+/// </summary>
+public class CameraNumeric : MonoBehaviour {
+
+}
