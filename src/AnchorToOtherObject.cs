@@ -34,4 +34,16 @@ public class AnchorToOtherObject : MonoBehaviour
     private Transform anchorTransform;
 
     public bool individualRotation;
+
+    void LateUpdate()
+    {
+        if (AnchorTransform != null)
+        {
+            transform.position = AnchorTransform.position;
+            if (!individualRotation)
+            {
+                transform.rotation = AnchorTransform.rotation;
+            }
+        }
+    }
 }
