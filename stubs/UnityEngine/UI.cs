@@ -63,7 +63,6 @@ namespace UnityEngine.SceneManagement
         {
             builders.Clear();
             pending = null;
-            sceneLoaded = null;
         }
     }
 }

@@ -1,0 +1,6 @@
+public enum GameDifficulty
+{
+    Easy,
+    Normal,
+    Hard
+}

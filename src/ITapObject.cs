@@ -1,0 +1,7 @@
+/*
+ * An object the player fills by tapping.
+ */
+public interface ITapObject
+{
+    void CountTap();
+}

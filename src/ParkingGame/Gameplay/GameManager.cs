@@ -1,0 +1,191 @@
+using System;
+using System.Collections;
+using ParkingGame.Levels;
+using Settings;
+using UnityEngine;
+
+namespace ParkingGame.Gameplay
+{
+    /// <summary>
+    /// Runs the level of the game scene: loads it when the scene starts (LevelPreload,
+    /// VehicleLoaded, LevelLoaded), waits for the player's first throttle, ends the game when a
+    /// finish monitor says so or a rule fails, and restarts it on request.
+    /// </summary>
+    public class GameManager : MonoBehaviour
+    {
+        public struct VehicleBounds
+        {
+            public Bounds cabBounds;
+            public Bounds totalBounds;
+        }
+
+        public static GameManager Instance { get; private set; }
+
+        public static event Action InstanceInit;
+
+        public event Action LevelPreload;
+        public event Action VehicleLoaded;
+        public event Action LevelLoaded;
+        public event Action GameRestart;
+        public event Action GameFinished;
+
+        /// <summary>
+        /// Played once when the level ends; one that does nothing for a second when none is set.
+        /// </summary>
+        public GameObjectAnimation EndGameAnimation;
+
+        public bool IsLoadingLevel { get; private set; }
+        public bool IsLevelLoaded { get; private set; }
+        public bool IsGameStarted { get; private set; }
+        public GameState GameState { get; private set; }
+        public GameResult GameResult { get; private set; }
+        public int LevelIndex { get; private set; }
+        public Vehicle Vehicle { get; private set; }
+        /// <summary>The trailers of the vehicle's rig, or null when it has none.</summary>
+        public Trailer[] Trailers { get; private set; }
+        public VehicleBounds VehicleSize { get; private set; }
+
+        public Trailer Trailer
+        {
+            get { return Trailers == null ? null : Trailers[0]; }
+        }
+
+        bool endGameAnimationPlayed;
+        GameFinishMonitor[] finishMonitors = new GameFinishMonitor[0];
+
+        void Awake()
+        {
+            Instance = this;
+            if (EndGameAnimation == null)
+            {
+                EndGameAnimation = gameObject.AddComponent<GameObjectAnimation>();
+            }
+            if (InstanceInit != null)
+            {
+                InstanceInit();
+            }
+        }
+
+        void Start()
+        {
+            StartCoroutine(LoadLevel());
+        }
+
+        void OnDestroy()
+        {
+            if (Instance == this)
+            {
+                Instance = null;
+            }
+        }
+
+        void Update()
+        {
+            if (GameState == GameState.WaitingForPlayer && PlayerInput.Instance.Throttle != 0)
+            {
+                GameState = GameState.Playing;
+            }
+        }
+
+        /// <summary>
+        /// The scene's objects have started by the second frame, when the level is taken in.
+        /// </summary>
+        IEnumerator LoadLevel()
+        {
+            IsLoadingLevel = true;
+            IsLevelLoaded = false;
+            IsGameStarted = false;
+            GameState = GameState.Loading;
+            endGameAnimationPlayed = false;
+            Raise(LevelPreload);
+            yield return null;
+
+            Vehicle = FindObjectOfType<Vehicle>();
+            Trailer[] trailers = Vehicle == null ? new Trailer[0] : Vehicle.transform.root.GetComponentsInChildren<Trailer>(true);
+            Trailers = trailers.Length > 0 ? trailers : null;
+            if (Vehicle != null)
+            {
+                VehicleBounds size = new VehicleBounds();
+                size.cabBounds = Util.CalculateObjectBounds(Vehicle.gameObject);
+                size.totalBounds = size.cabBounds;
+                foreach (Trailer trailer in trailers)
+                {
+                    size.totalBounds.Encapsulate(Util.CalculateObjectBounds(trailer.gameObject));
+                }
+                VehicleSize = size;
+            }
+            LevelSettings levelSettings = GameSettings.Instance.levelSettings;
+            LevelIndex = Array.IndexOf(LevelDataManager.Instance.GetLevelList(levelSettings.GameMode), levelSettings.LevelName);
+            Raise(VehicleLoaded);
+
+            foreach (GameFinishMonitor monitor in finishMonitors)
+            {
+                monitor.FinishGame -= HandleFinishGame;
+            }
+            finishMonitors = FindObjectsOfType<GameFinishMonitor>();
+            foreach (GameFinishMonitor monitor in finishMonitors)
+            {
+                monitor.FinishGame += HandleFinishGame;
+            }
+
+            IsLoadingLevel = false;
+            IsLevelLoaded = true;
+            Raise(LevelLoaded);
+            IsGameStarted = true;
+            GameState = GameState.WaitingForPlayer;
+        }
+
+        void HandleFinishGame()
+        {
+            PlayEndGameAnimation(GameResult.Success);
+        }
+
+        /// <summary>
+        /// Plays the end animation once per level; when it has finished the game ends with that
+        /// result.
+        /// </summary>
+        public void PlayEndGameAnimation(GameResult result)
+        {
+            if (endGameAnimationPlayed)
+            {
+                return;
+            }
+            endGameAnimationPlayed = true;
+            GameResult = result;
+            EndGameAnimation.AnimationFinished += HandleEndGameAnimationFinished;
+            EndGameAnimation.Play();
+        }
+
+        void HandleEndGameAnimationFinished(GameObjectAnimation animation)
+        {
+            EndGameAnimation.AnimationFinished -= HandleEndGameAnimationFinished;
+            IsGameStarted = false;
+            GameState = GameState.Finished;
+            Raise(GameFinished);
+        }
+
+        /// <summary>
+        /// Puts every level element back to its start and loads the level again.
+        /// </summary>
+        public void RestartGame()
+        {
+            StopAllCoroutines();
+            EndGameAnimation.AnimationFinished -= HandleEndGameAnimationFinished;
+            EndGameAnimation.Stop();
+            Raise(GameRestart);
+            foreach (LevelElement element in FindObjectsOfType<LevelElement>())
+            {
+                element.ResetObjectState();
+            }
+            StartCoroutine(LoadLevel());
+        }
+
+        static void Raise(Action gameEvent)
+        {
+            if (gameEvent != null)
+            {
+                gameEvent();
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ParkingGame.VehicleSettings
+{
+    public class VehicleSettings
+    {
+        public VehicleSteeringSettings SteeringSettings = new VehicleSteeringSettings();
+    }
+}

@@ -1,0 +1,8 @@
+namespace ParkingGame.VehicleSettings
+{
+    public class VehicleSteeringSettings
+    {
+        public float SteerTimeDeviation;
+        public bool ManualReverse;
+    }
+}
