@@ -72,6 +72,8 @@ namespace UnityEngine
         internal string methodName;
         internal object waitFor;
         internal float resumeTime;
+        internal int yieldFrame, yieldFixedStep;
+        internal bool yieldAtEndOfFrame;
         internal bool done;
         internal readonly Stack<IEnumerator> nested = new Stack<IEnumerator>();
     }

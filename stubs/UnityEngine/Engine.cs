@@ -16,10 +16,13 @@ namespace UnityEngine
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static float fixedAccumulator;
+        static int fixedSteps;
+        static bool inEndOfFrame;
 
         /// <summary>Runs one frame of the given length.</summary>
         public static void Tick(float deltaTime = 1f / 60f)
         {
+            Time.frameCount++;
             Time.realtimeSinceStartup += deltaTime;
             Time.unscaledDeltaTime = deltaTime;
             float scaled = deltaTime * Time.timeScale;
@@ -31,20 +34,23 @@ namespace UnityEngine
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 Time.fixedTime += Time.fixedDeltaTime;
+                fixedSteps++;
                 Broadcast("FixedUpdate");
-                ResumeCoroutines(c => c.waitFor is WaitForFixedUpdate);
+                ResumeCoroutines(c => c.waitFor is WaitForFixedUpdate && c.yieldFixedStep < fixedSteps);
             }
             Time.deltaTime = scaled;
             Time.time += scaled;
             RunStarts();
             Broadcast("Update");
-            ResumeCoroutines(c => c.waitFor == null
+            ResumeCoroutines(c => c.yieldFrame < Time.frameCount && (c.waitFor == null
                 || (c.waitFor is WaitForSeconds && Time.time >= c.resumeTime - 1e-5f)
                 || (c.waitFor is WaitForSecondsRealtime && Time.realtimeSinceStartup >= c.resumeTime - 1e-5f)
-                || (c.waitFor is Coroutine && ((Coroutine)c.waitFor).done));
+                || (c.waitFor is Coroutine && ((Coroutine)c.waitFor).done)));
             Broadcast("LateUpdate");
-            ResumeCoroutines(c => c.waitFor is WaitForEndOfFrame);
-            Time.frameCount++;
+            inEndOfFrame = true;
+            ResumeCoroutines(c => c.waitFor is WaitForEndOfFrame && !c.yieldAtEndOfFrame);
+            inEndOfFrame = false;
+            foreach (var c in coroutines) c.yieldAtEndOfFrame = false;
             ProcessDestroys();
         }
 
@@ -62,6 +68,7 @@ namespace UnityEngine
             coroutines.Clear();
             destroyQueue.Clear();
             fixedAccumulator = 0;
+            fixedSteps = 0;
             Time.Reset();
             PlayerPrefs.DeleteAll();
             Screen.width = 1280;
@@ -221,6 +228,9 @@ namespace UnityEngine
                 var yielded = current.Current;
                 if (yielded is IEnumerator) { c.nested.Push((IEnumerator)yielded); continue; }
                 c.waitFor = yielded;
+                c.yieldFrame = Time.frameCount;
+                c.yieldFixedStep = fixedSteps;
+                c.yieldAtEndOfFrame = inEndOfFrame;
                 if (yielded is WaitForSeconds) c.resumeTime = Time.time + ((WaitForSeconds)yielded).seconds;
                 if (yielded is WaitForSecondsRealtime) c.resumeTime = Time.realtimeSinceStartup + ((WaitForSecondsRealtime)yielded).seconds;
                 return;

@@ -1,4 +1,6 @@
 using System;
+using ParkingGame.Gameplay;
+using Settings;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +22,45 @@ public abstract class TestScene
         if (parent != null) go.transform.SetParent(parent, false);
         if (!active) go.SetActive(false);
         return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    /// <summary>A tow rig: a root with the cab (Vehicle, Rigidbody, renderer) and trailers behind
+    /// it (Trailer, Rigidbody, renderer), each one unit long.</summary>
+    protected static Vehicle MakeRig(int trailers = 1)
+    {
+        var rig = new GameObject("Rig").transform;
+        var cab = Make<Vehicle>("Cab", rig);
+        cab.gameObject.AddComponent<Rigidbody>();
+        cab.gameObject.AddComponent<MeshRenderer>();
+        for (int i = 0; i < trailers; i++)
+        {
+            var trailer = Make<Trailer>("Trailer" + i, rig);
+            trailer.transform.localPosition = new Vector3(0, 0, -1.5f * (i + 1));
+            trailer.gameObject.AddComponent<Rigidbody>();
+            trailer.gameObject.AddComponent<MeshRenderer>();
+        }
+        return cab;
+    }
+
+    /// <summary>The scene's GameManager for that level of Template; the level elements made
+    /// after it find it in their Awake.</summary>
+    protected static GameManager MakeGameManager(string levelName = "level01")
+    {
+        GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
+        GameSettings.Instance.levelSettings.LevelName = levelName;
+        return Make<GameManager>("GameManager");
+    }
+
+    /// <summary>Ticks the scene until the GameManager has loaded the level.</summary>
+    protected static void LoadLevel()
+    {
+        Engine.Tick();
+        Engine.Tick();
+    }
+
+    protected static void AssertNear(Vector3 expected, Vector3 actual)
+    {
+        Assert.True(expected == actual, "expected " + expected + ", got " + actual);
     }
 
     protected static void SetField(object target, string field, object value)

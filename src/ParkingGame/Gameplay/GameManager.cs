@@ -103,6 +103,8 @@ namespace ParkingGame.Gameplay
             Vehicle = FindObjectOfType<Vehicle>();
             Trailer[] trailers = Vehicle == null ? new Trailer[0] : Vehicle.transform.root.GetComponentsInChildren<Trailer>(true);
             Trailers = trailers.Length > 0 ? trailers : null;
+            LevelSettings levelSettings = GameSettings.Instance.levelSettings;
+            LevelIndex = Array.IndexOf(LevelDataManager.Instance.GetLevelList(levelSettings.GameMode), levelSettings.LevelName);
             if (Vehicle != null)
             {
                 VehicleBounds size = new VehicleBounds();
@@ -113,10 +115,8 @@ namespace ParkingGame.Gameplay
                     size.totalBounds.Encapsulate(Util.CalculateObjectBounds(trailer.gameObject));
                 }
                 VehicleSize = size;
+                Raise(VehicleLoaded);
             }
-            LevelSettings levelSettings = GameSettings.Instance.levelSettings;
-            LevelIndex = Array.IndexOf(LevelDataManager.Instance.GetLevelList(levelSettings.GameMode), levelSettings.LevelName);
-            Raise(VehicleLoaded);
 
             foreach (GameFinishMonitor monitor in finishMonitors)
             {
