@@ -238,6 +238,7 @@ public class SignsAndComicTests : TestScene
         int faded = 0, ended = 0;
         manager.Faded += () => faded++;
         manager.FadeOutEnded += () => ended++;
+        LoadLevel();
 
         manager.PlayAnimation();
         Engine.Run(1);
