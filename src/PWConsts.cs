@@ -19,7 +19,8 @@ public enum missionButtonState
 	unlockedDrivenBronze,
 	unlockedDrivenSilver,
 	unlockedDrivenGold,
-	unlockedSelected
+	unlockedSelected,
+	locked
 }
 
 public enum levelLockedState
