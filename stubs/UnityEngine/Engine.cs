@@ -54,7 +54,7 @@ namespace UnityEngine
             for (float passed = 0; passed < seconds - 1e-5f; passed += deltaTime) Tick(deltaTime);
         }
 
-        /// <summary>Destroys every object and resets time, prefs, screen and assets.</summary>
+        /// <summary>Destroys every object and resets time, prefs, screen, system info and assets.</summary>
         public static void Reset()
         {
             foreach (var go in gameObjects.ToList()) DestroyNow(go);
@@ -66,6 +66,8 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             Screen.width = 1280;
             Screen.height = 720;
+            SystemInfo.graphicsDeviceVersion = "OpenGL ES 3.0";
+            SystemInfo.deviceModel = "Desktop";
             Resources.assets.Clear();
             SceneManager.Reset();
         }
