@@ -1,6 +1,5 @@
 using ParkingGame.CameraAnimation;
 using ParkingGame.Cameras;
-using ParkingGame.CollisionDetection;
 using ParkingGame.Common;
 using ParkingGame.Gameplay;
 using ParkingGame.Levels;

@@ -36,4 +36,6 @@ public class exSprite : MonoBehaviour
 public class exSpriteFont : MonoBehaviour
 {
     public string text = "";
+    public Color topColor = Color.white;
+    public Color outlineColor = Color.white;
 }

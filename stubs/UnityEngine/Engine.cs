@@ -303,8 +303,7 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject)) return gameObjects.Where(g => g.activeInHierarchy).ToList();
             return gameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-                .Where(c => !c.isDestroyed && type.IsInstanceOfType(c)
-                    && (!(c is Behaviour) || ((Behaviour)c).enabled)).Cast<Object>().ToList();
+                .Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).Cast<Object>().ToList();
         }
 
         /// <summary>Instantiate: a deep copy of a GameObject's hierarchy (or of a component's

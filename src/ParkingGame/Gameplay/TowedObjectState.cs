@@ -1,0 +1,12 @@
+namespace ParkingGame.Gameplay
+{
+    public enum TowedObjectState
+    {
+        Unitialized,
+        Free,
+        HookUp,
+        Busy,
+        Hooked,
+        Released
+    }
+}

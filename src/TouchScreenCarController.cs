@@ -1,0 +1,27 @@
+using ParkingGame.Gameplay;
+using UnityEngine;
+
+/// <summary>
+/// Drives the vehicle's body from the player's input while canDrive is set: throttle speeds it
+/// up along its forward, brakes slow it down, and it stops when driving is taken away.
+/// </summary>
+public class TouchScreenCarController : MonoBehaviour
+{
+    public bool canDrive = true;
+    public float maxSpeed = 10;
+    public float acceleration = 5;
+
+    void FixedUpdate()
+    {
+        Rigidbody body = GetComponentInParent<Rigidbody>();
+        if (!canDrive)
+        {
+            body.velocity = Vector3.zero;
+            return;
+        }
+        float speed = Vector3.Dot(body.velocity, transform.forward);
+        speed = Mathf.MoveTowards(speed, 0, PlayerInput.Instance.Brakes * acceleration * Time.fixedDeltaTime);
+        speed += PlayerInput.Instance.Throttle * acceleration * Time.fixedDeltaTime;
+        body.velocity = transform.forward * Mathf.Clamp(speed, -maxSpeed, maxSpeed);
+    }
+}
