@@ -358,7 +358,7 @@ namespace UnityEngine
                 bool engineType = (type.Namespace ?? "").StartsWith("UnityEngine");
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType)) continue;
+                    if ((field.Attributes & FieldAttributes.NotSerialized) != 0 || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType)) continue;
                     if (!engineType && !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
                     field.SetValue(target, CopyValue(field.GetValue(source), map));
                 }
@@ -387,7 +387,7 @@ namespace UnityEngine
                 foreach (var item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (value != null && value.GetType().IsClass && value.GetType().IsSerializable && !(value is string) && !(value is Delegate))
+            if (value != null && value.GetType().IsClass && (value.GetType().Attributes & TypeAttributes.Serializable) != 0 && !(value is string) && !(value is Delegate))
             {
                 var copy = Activator.CreateInstance(value.GetType(), true);
                 foreach (var field in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
