@@ -39,7 +39,17 @@ namespace ParkingGame.Gameplay
         public bool IsGameStarted { get; private set; }
         public GameState GameState { get; private set; }
         public GameResult GameResult { get; private set; }
-        public int LevelIndex { get; private set; }
+        /// <summary>
+        /// The index of GameSettings' level in its mode's level list, known from Awake on.
+        /// </summary>
+        public int LevelIndex
+        {
+            get
+            {
+                LevelSettings levelSettings = GameSettings.Instance.levelSettings;
+                return Array.IndexOf(LevelDataManager.Instance.GetLevelList(levelSettings.GameMode), levelSettings.LevelName);
+            }
+        }
         public Vehicle Vehicle { get; private set; }
         /// <summary>The trailers of the vehicle's rig, or null when it has none.</summary>
         public Trailer[] Trailers { get; private set; }
@@ -103,8 +113,6 @@ namespace ParkingGame.Gameplay
             Vehicle = FindObjectOfType<Vehicle>();
             Trailer[] trailers = Vehicle == null ? new Trailer[0] : Vehicle.transform.root.GetComponentsInChildren<Trailer>(true);
             Trailers = trailers.Length > 0 ? trailers : null;
-            LevelSettings levelSettings = GameSettings.Instance.levelSettings;
-            LevelIndex = Array.IndexOf(LevelDataManager.Instance.GetLevelList(levelSettings.GameMode), levelSettings.LevelName);
             if (Vehicle != null)
             {
                 VehicleBounds size = new VehicleBounds();

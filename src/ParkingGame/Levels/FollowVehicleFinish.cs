@@ -311,9 +311,6 @@ namespace ParkingGame.Levels
                     case FollowIndicator.DistanceBracket.JustRight:
                         FollowIndicator.Instance.HideDistanceTimer();
                         break;
-                    // After the mode-specific branch, DistanceWrongAction runs too, so in
-                    // EndWhenOutOfBounds the fail message and end animation are requested twice,
-                    // and in Wait mode the timer is started twice.
                     case FollowIndicator.DistanceBracket.TooClose:
                         switch (gameFinishType)
                         {
@@ -326,7 +323,6 @@ namespace ParkingGame.Levels
                                 FollowIndicator.Instance.ShowDistanceTimer(warningZoneTimer);
                                 break;
                         }
-                        DistanceWrongAction();
                         break;
                     case FollowIndicator.DistanceBracket.TooFar:
                         switch (gameFinishType)
