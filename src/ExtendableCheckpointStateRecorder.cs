@@ -86,6 +86,10 @@ public class ExtendableCheckpointStateRecorder : MonoBehaviour, IObjectStateReco
 
         lastEnabledValue = checkpoint.enabled;
 
+        // The changes recorded after that time no longer count.
+        checkpointState.scriptEnabledChanges.RemoveToTime(time);
+        checkpointState.isRegistered.RemoveToTime(time);
+
         // The subscriptions are restored only when no visit is recorded.
         if(!checkpointVisitRecorded)
         {

@@ -72,6 +72,9 @@ public class ICheckpointStateRecorder : MonoBehaviour, IObjectStateRecorder
 
     public void StopRewind(float time)
     {
+        // The changes recorded after that time no longer count.
+        checkpointState.isActiveChanges.RemoveToTime(time);
+        checkpointState.isRegisteredChanges.RemoveToTime(time);
         checkpoint.ResetState();
     }
 

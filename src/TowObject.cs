@@ -842,9 +842,9 @@ public class TowObject : MonoBehaviour {
                 transform.parent = originalParent;
 				EnableRigidbody();
 
-				// Coming from Unitialized means the record was taken during hooking, so the joint
-				// is reconnected. From any other state it was a release, so the slide is set up.
-				if (myState == TowedObjectState.Unitialized)
+				// jointConnected comes from the record: set, the record was taken during hooking, so
+				// the joint is reconnected. Otherwise it was a release, so the slide is set up.
+				if (jointConnected)
 				{
 					if (trailerController != null)
 					{
@@ -871,8 +871,10 @@ public class TowObject : MonoBehaviour {
 			}
 			else
 			{
-				if (newState == TowedObjectState.Released || newState == TowedObjectState.Unitialized)
+				if (newState == TowedObjectState.Released || newState == TowedObjectState.Unitialized || newState == TowedObjectState.Free)
                 {
+                    ReturnWheelsToObject();
+                    transform.parent = originalParent;
                     SetLayer(defaultLayer);
                     ReturnSlideDownCollider(); 
 					DisableRigidbody();

@@ -131,6 +131,8 @@ namespace ParkingGame.Gameplay.Record
                 wheelRotations[i].y = record.wheelsRotationsY[i];
                 wheelRotations[i].z = record.wheelsRotationsZ[i];
                 wheelRotations[i].w = record.wheelsRotationsW[i];
+
+                wheelPositions[i].y = record.wheelsPositionsY[i];
             }
             
             if (recordNext != null)
@@ -147,14 +149,14 @@ namespace ParkingGame.Gameplay.Record
 
 	            for (int i = 0; i < wheelRotations.Length; ++i)
 	            {
-                    // Lerps from the last value set, not from record's height. When recordNext is
-                    // null, wheel heights stay as they were.
+                    // Lerps from record's height to recordNext's.
                     wheelPositions[i].y = Mathf.Lerp(wheelPositions[i].y, recordNext.wheelsPositionsY[i], interpolationProgress);
 
                     wheelRotationsNext[i].x = recordNext.wheelsRotationsX[i];
                     wheelRotationsNext[i].y = recordNext.wheelsRotationsY[i];
                     wheelRotationsNext[i].z = recordNext.wheelsRotationsZ[i];
 					wheelRotationsNext[i].w = recordNext.wheelsRotationsW[i];
+					wheelRotations[i] = Quaternion.Lerp(wheelRotations[i], wheelRotationsNext[i], interpolationProgress);
 				}
 
 				bodyPosition = Vector3.Lerp(bodyPosition, bodyPositionNext, interpolationProgress);
