@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The dirty and the clean look of the vehicle for the car wash: each swap puts one set of
-/// materials on the renderer beside it and tells of every material it puts on.
+/// materials on the vehicle's renderer and tells of every material it puts on.
 /// </summary>
 public class CarWashTextureSwapper : MonoBehaviour
 {
@@ -24,7 +24,7 @@ public class CarWashTextureSwapper : MonoBehaviour
 
     void SwapMaterials(Material[] materials)
     {
-        GetComponent<Renderer>().sharedMaterials = (Material[])materials.Clone();
+        GetComponentInChildren<Renderer>().sharedMaterials = (Material[])materials.Clone();
         foreach (Material material in materials)
         {
             if (ChangedMaterial != null) ChangedMaterial(material);

@@ -27,6 +27,8 @@ public class CarWashTests : TowScene, IDisposable
     {
         recorder = Make<GameStateRecorder>("Recorder");
         cab.transform.position = new Vector3(0, 0.5f, 0);
+        cab.GetComponentInChildren<MeshRenderer>().transform.localScale = Vector3.one;
+        ((BoxCollider)cabCollider).size = Vector3.one;
         var swapper = cab.gameObject.AddComponent<CarWashTextureSwapper>();
         swapper.dirtyMaterials = new[] { dirty };
         swapper.cleanMaterials = new[] { clean };
@@ -69,7 +71,7 @@ public class CarWashTests : TowScene, IDisposable
 
     Material Body()
     {
-        return cab.GetComponent<Renderer>().sharedMaterials[0];
+        return cab.GetComponentInChildren<Renderer>().sharedMaterials[0];
     }
 
     Rigidbody Linked()
