@@ -177,15 +177,6 @@ namespace UnityEngine
             return dot > 1f - DotEpsilon ? 0f : (float)(Math.Acos(dot) * 2.0 * RadToDeg);
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            float mag = axis.magnitude;
-            if (mag < 1e-6f) return identity;
-            double half = angle * DegToRad * 0.5;
-            float s = (float)(Math.Sin(half) / mag);
-            return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
-        }
-
         public static Quaternion LookRotation(Vector3 forward)
         {
             return LookRotation(forward, Vector3.up);

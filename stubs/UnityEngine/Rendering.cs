@@ -13,12 +13,6 @@ namespace UnityEngine
         public int lightmapIndex = -1;
         public bool isPartOfStaticBatch { get; internal set; }
 
-        public Material sharedMaterial
-        {
-            get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-            set { sharedMaterials = new[] { value }; }
-        }
-
         public Bounds bounds
         {
             get
@@ -115,7 +109,6 @@ namespace UnityEngine
         public bool orthographic;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public float depth;
 
         public static Camera main
         {

@@ -70,7 +70,6 @@ namespace UnityEngine
         static readonly Dictionary<string, string> values = new Dictionary<string, string>();
         public static string GetString(string key, string defaultValue = "") { string v; return values.TryGetValue(key, out v) ? v : defaultValue; }
         public static void SetString(string key, string value) { values[key] = value; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteAll() { values.Clear(); }
     }
 }
