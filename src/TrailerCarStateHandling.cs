@@ -70,6 +70,8 @@ public class TrailerControllerStateRecorder : MonoBehaviour, IObjectStateRecorde
 	public void StopRewind(float time)
 	{
 		lastIsActiveValue = checkpoint.isActive;
+		// The changes recorded after that time no longer count.
+		checkpointState.scriptEnabledChanges.RemoveToTime(time);
 	}
 	
 	public void RecordFrame(float time)

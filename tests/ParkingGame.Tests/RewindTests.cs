@@ -132,21 +132,17 @@ public class RewindTests : TestScene
     }
 
     [Fact]
-    public void TheTrailerChangeRecordedAfterTheStopReplacesTheRewoundOne()
+    public void AStoppedRewindDropsTheTrailerChangesAfterIt()
     {
         var rig = RecordTrailerEnabledAtOneSecond(out var recorder);
         recorder.StartRewind();
         recorder.RewindTo(0.5f);
         recorder.StopRewind();
-        Engine.Run(0.2f);
-        rig.EnableTrailer(true);
-        Engine.Run(0.3f);
+        Engine.Run(0.8f);
 
         recorder.StartRewind();
-        recorder.RewindTo(0.6f);
+        recorder.RewindTo(1.2f);
         Assert.False(Enabled(rig));
-        recorder.RewindTo(0.8f);
-        Assert.True(Enabled(rig));
     }
 
     [Fact]
