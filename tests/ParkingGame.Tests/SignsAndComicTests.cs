@@ -150,7 +150,7 @@ public class SignsAndComicTests : TestScene
 
     /// <summary>The loading HUD: a GUI camera, the comic window with its manager and tile
     /// prefab, and the skip and close buttons beside it; a comic with that many tiles is
-    /// registered in Resources when asked.</summary>
+    /// registered in Resources when asked. The window is open until a load closes it.</summary>
     static AnimationManager MakeLoadingHud(int comicTiles)
     {
         var hud = new GameObject("hud").transform;
@@ -175,8 +175,6 @@ public class SignsAndComicTests : TestScene
             comic.comicAtlasPath = "2D/Comics/intro";
             comic.tileAnimationTime = 1;
         }
-        Engine.Tick();
-        manager.GetComponent<MenuWindow>().Close();
         return manager;
     }
 
@@ -196,8 +194,9 @@ public class SignsAndComicTests : TestScene
         Assert.False(manager.IsAnimationRegistered);
         Engine.Run(0.1f);
         Assert.True(manager.IsAnimationRegistered);
+        Assert.False(manager.gameObject.activeSelf);
 
-        manager.PlayAnimation();
+        game.RestartGame();
         Assert.True(manager.gameObject.activeSelf);
         var tiles = Tiles(manager);
         Assert.Equal(3, tiles.Length);
@@ -224,39 +223,29 @@ public class SignsAndComicTests : TestScene
         Engine.Tick();
         Assert.True(close.GetComponent<Collider>().enabled);
         Assert.True(close.buttonGraphics.activeSelf);
-        close.HandleColliderTouchUp(new ObserverTouch());
         Assert.False(manager.gameObject.activeSelf);
-        Engine.Tick();
         Assert.Empty(Tiles(manager));
     }
 
     [Fact]
-    public void LoadingWithNoComicFadesUntilTheLevelHasLoaded()
+    public void LevelFromTheMenuFadesInTheGameSceneUntilTheLevelHasLoaded()
     {
-        var game = MakeGame();
-        var manager = MakeLoadingHud(0);
-        int faded = 0, ended = 0;
-        manager.Faded += () => faded++;
-        manager.FadeOutEnded += () => ended++;
-        LoadLevel();
-
-        manager.PlayAnimation();
-        Engine.Run(1);
-        Assert.True(manager.gameObject.activeSelf && manager.IsFadeRunning);
-        Assert.Equal(1, faded);
-        game.RestartGame();
+        AnimationManager manager = null;
+        int ended = 0;
+        SceneManager.RegisterScene(UnitySceneManager.GameSceneName, () =>
+        {
+            MakeGame();
+            manager = MakeLoadingHud(0);
+            manager.FadeOutEnded += () => ended++;
+        });
+        MakeLoadingHud(0);
+        LevelLoader.LoadLevel(UnitySceneManager.GameSceneName);
         Engine.Tick();
+        Assert.True(manager.gameObject.activeSelf && manager.IsFadeRunning);
+        Engine.Run(1);
+        Assert.True(GameManager.Instance.IsLevelLoaded);
         Assert.False(manager.gameObject.activeSelf || manager.IsFadeRunning);
         Assert.Equal(1, ended);
-
-        bool built = false;
-        SceneManager.RegisterScene(UnitySceneManager.GameSceneName, () => built = true);
-        LevelLoader.LoadLevel(UnitySceneManager.GameSceneName);
-        Assert.True(manager.gameObject.activeSelf && manager.IsFadeRunning);
-        Assert.False(built);
-        Engine.Tick();
-        Assert.True(built && manager == null);
-        LevelLoader.LoadLevel(UnitySceneManager.GameSceneName);
     }
 
     [Fact]

@@ -98,7 +98,9 @@ namespace ParkingGame.Gameplay
         }
 
         /// <summary>
-        /// The scene's objects have started by the second frame, when the level is taken in.
+        /// Plays the loading animation of the scene's AnimationManager, if it has one (the comic
+        /// when one is registered, else the fade held until LevelLoaded). The scene's objects have
+        /// started by the second frame, when the level is taken in.
         /// </summary>
         IEnumerator LoadLevel()
         {
@@ -108,6 +110,10 @@ namespace ParkingGame.Gameplay
             GameState = GameState.Loading;
             endGameAnimationPlayed = false;
             Raise(LevelPreload);
+            if (AnimationManager.Instance != null)
+            {
+                AnimationManager.Instance.PlayAnimation();
+            }
             yield return null;
 
             Vehicle = FindObjectOfType<Vehicle>();
