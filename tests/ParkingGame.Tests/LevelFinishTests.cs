@@ -65,6 +65,12 @@ public class LevelFinishTests : TestScene
         LoadLevel();
         Assert.False(parking.IsInFinishZone);
         Assert.Equal(1, finishes);
+        Enter(cab);
+        Enter(manager.Trailer);
+        waypoint.VisitWaypoint();
+        Engine.Run(1.2f);
+        Assert.Equal(2, finishes);
+        Assert.Equal(GameState.Finished, manager.GameState);
     }
 
     [Fact]

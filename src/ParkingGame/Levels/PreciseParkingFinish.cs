@@ -283,12 +283,16 @@ namespace ParkingGame.Levels
 
         void InitCarEvents()
         {
+            GameManager.Instance.Vehicle.EndGameTriggerEntered -= CarInEndZone;
+            GameManager.Instance.Vehicle.EndGameTriggerExited -= CarOutOfEndZone;
             GameManager.Instance.Vehicle.EndGameTriggerEntered += CarInEndZone;
             GameManager.Instance.Vehicle.EndGameTriggerExited += CarOutOfEndZone;
             if (GameManager.Instance.Trailers != null)
             {
                 for (var i = 0; i < GameManager.Instance.Trailers.Length; i++)
                 {
+                    GameManager.Instance.Trailers[i].EndGameTriggerEntered -= TrailerInEndZone;
+                    GameManager.Instance.Trailers[i].EndGameTriggerExited -= TrailerOutOfEndZone;
                     GameManager.Instance.Trailers[i].EndGameTriggerEntered += TrailerInEndZone;
                     GameManager.Instance.Trailers[i].EndGameTriggerExited += TrailerOutOfEndZone;
                 }
