@@ -151,5 +151,21 @@ public class TowLevelTests : TowScene
         LoadLevel();
         AssertNear(new Vector3(0, 0, 17.75f), car.transform.position);
         Assert.Same(pickup, WaypointManager.Instance.ActiveWaypoint);
+        Assert.Equal(TowedObjectState.Free, car.TowState);
+        Hook(pickup, car);
+        manager.RestartGame();
+        LoadLevel();
+        Assert.Equal(TowedObjectState.Free, car.TowState);
+        Hook(pickup, car);
+    }
+
+    void Hook(ExtendableCheckpoint pickup, TowObject car)
+    {
+        Park(pickup, Vector3.zero);
+        Engine.Tick();
+        Engine.Tick();
+        Tap();
+        Engine.Run(4.5f);
+        Assert.Equal(TowedObjectState.Hooked, car.TowState);
     }
 }

@@ -173,7 +173,7 @@ namespace ParkingGame.Gameplay
         }
 
         /// <summary>
-        /// Puts every level element back to its start and loads the level again.
+        /// Puts the rig and every level element back to their start and loads the level again.
         /// </summary>
         public void RestartGame()
         {
@@ -181,6 +181,17 @@ namespace ParkingGame.Gameplay
             EndGameAnimation.AnimationFinished -= HandleEndGameAnimationFinished;
             EndGameAnimation.Stop();
             Raise(GameRestart);
+            foreach (TrailerController controller in FindObjectsOfType<TrailerController>())
+            {
+                controller.EnableTrailer(false);
+            }
+            if (Trailers != null)
+            {
+                foreach (Trailer trailer in Trailers)
+                {
+                    trailer.gameObject.SetActive(true);
+                }
+            }
             foreach (LevelElement element in FindObjectsOfType<LevelElement>())
             {
                 element.ResetObjectState();
