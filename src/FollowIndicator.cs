@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using ParkingGame.CameraAnimation;
+using ParkingGame.Gameplay;
 using UnityEngine;
 
 /// <summary>
@@ -108,6 +109,31 @@ public class FollowIndicator : MonoBehaviour
     void Awake()
     {
         Instance = this;
+    }
+
+    void Start()
+    {
+        GameManager.Instance.GameRestart += HandleGameEnded;
+        GameManager.Instance.GameFinished += HandleGameEnded;
+    }
+
+    void OnDestroy()
+    {
+        if (GameManager.Instance != null)
+        {
+            GameManager.Instance.GameRestart -= HandleGameEnded;
+            GameManager.Instance.GameFinished -= HandleGameEnded;
+        }
+    }
+
+    /// <summary>
+    /// Readies the next attempt: not enabled, the bracket back to JustRight, no countdown.
+    /// </summary>
+    void HandleGameEnded()
+    {
+        IsEnabled = false;
+        distance = DistanceBracket.JustRight;
+        HideDistanceTimer();
     }
 
     public void ShowIndicator()

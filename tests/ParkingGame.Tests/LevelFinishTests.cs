@@ -158,13 +158,20 @@ public class LevelFinishTests : TestScene
     }
 
     [Fact]
-    public void EndWhenOutOfBoundsFailsAtOnceWithItsMessageShownOnce()
+    public void EndWhenOutOfBoundsFailsAtOnceWithItsMessageShownOnceAndAgainAfterARestart()
     {
         MakeFollowScene(Finish.EndWhenOutOfBounds);
         Follow(8);
         Assert.Equal(FollowIndicator.DistanceBracket.TooClose, indicator.distance);
         Assert.Equal("Too close, they spotted you!", message.text);
         Assert.Equal(GameResult.Failed, manager.GameResult);
+
+        Engine.Run(2.1f);
+        manager.RestartGame();
+        LoadLevel();
+        Follow(8, 1.2f);
+        Assert.Equal("Too close, they spotted you!", message.text);
+        Assert.Equal(GameState.Finished, manager.GameState);
     }
 
     [Fact]
