@@ -2,8 +2,9 @@ using ParkingGame.Gameplay;
 using UnityEngine;
 
 /// <summary>
-/// Drives the vehicle's body from the player's input while canDrive is set: throttle speeds it
-/// up along its forward, brakes slow it down, and it stops when driving is taken away.
+/// Drives the vehicle's body from the player's input while canDrive is set and its engine runs:
+/// throttle speeds it up along its forward, brakes slow it down, and it stops when driving is taken
+/// away or the engine is stopped.
 /// </summary>
 public class TouchScreenCarController : MonoBehaviour
 {
@@ -14,7 +15,7 @@ public class TouchScreenCarController : MonoBehaviour
     void FixedUpdate()
     {
         Rigidbody body = GetComponentInParent<Rigidbody>();
-        if (!canDrive)
+        if (!canDrive || !GetComponentInParent<Vehicle>().IsEngineRunning)
         {
             body.velocity = Vector3.zero;
             return;

@@ -38,6 +38,7 @@ public class LevelFinishTests : TestScene
     public void PreciseParkingEndsOnceWhenStoppedOnTheMarkers()
     {
         MakeParkingScene("level01");
+        cab.gameObject.AddComponent<TouchScreenCarController>();
         var waypoint = Make<Waypoint>("Waypoint");
         LoadLevel();
         Assert.Equal(0.6f, parking.RequiredPrecision, 3);
@@ -60,11 +61,17 @@ public class LevelFinishTests : TestScene
         Assert.False(cab.IsEngineRunning);
         Assert.Equal(GameResult.Success, manager.GameResult);
         Assert.Equal(GameState.Finished, manager.GameState);
+        PlayerInput.Instance.UseRemote = true;
+        PlayerInput.Instance.Throttle = 1;
+        Engine.Tick();
+        PlayerInput.Instance.UseRemote = false;
+        AssertNear(Vector3.zero, cab.GetComponent<Rigidbody>().velocity);
 
         manager.RestartGame();
         LoadLevel();
         Assert.False(parking.IsInFinishZone);
         Assert.Equal(1, finishes);
+        Assert.True(cab.IsEngineRunning);
         Enter(cab);
         Enter(manager.Trailer);
         waypoint.VisitWaypoint();

@@ -192,6 +192,10 @@ namespace ParkingGame.Gameplay
                     trailer.gameObject.SetActive(true);
                 }
             }
+            if (Vehicle != null)
+            {
+                Vehicle.StartEngine();
+            }
             foreach (LevelElement element in FindObjectsOfType<LevelElement>())
             {
                 element.ResetObjectState();

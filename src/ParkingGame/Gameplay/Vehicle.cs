@@ -36,6 +36,11 @@ namespace ParkingGame.Gameplay
             get { return endZone == null || Vector3.Angle(transform.forward, endZone.forward) <= maxApproachAngle; }
         }
 
+        public void StartEngine()
+        {
+            IsEngineRunning = true;
+        }
+
         public void StopEngine()
         {
             IsEngineRunning = false;
