@@ -38,6 +38,7 @@ public class LevelFinishTests : TestScene
     public void PreciseParkingEndsOnceWhenStoppedOnTheMarkers()
     {
         MakeParkingScene("level01");
+        cab.gameObject.AddComponent<TouchScreenCarController>();
         var waypoint = Make<Waypoint>("Waypoint");
         LoadLevel();
         Assert.Equal(0.6f, parking.RequiredPrecision, 3);
@@ -60,11 +61,23 @@ public class LevelFinishTests : TestScene
         Assert.False(cab.IsEngineRunning);
         Assert.Equal(GameResult.Success, manager.GameResult);
         Assert.Equal(GameState.Finished, manager.GameState);
+        PlayerInput.Instance.UseRemote = true;
+        PlayerInput.Instance.Throttle = 1;
+        Engine.Tick();
+        PlayerInput.Instance.UseRemote = false;
+        AssertNear(Vector3.zero, cab.GetComponent<Rigidbody>().velocity);
 
         manager.RestartGame();
         LoadLevel();
         Assert.False(parking.IsInFinishZone);
         Assert.Equal(1, finishes);
+        Assert.True(cab.IsEngineRunning);
+        Enter(cab);
+        Enter(manager.Trailer);
+        waypoint.VisitWaypoint();
+        Engine.Run(1.2f);
+        Assert.Equal(2, finishes);
+        Assert.Equal(GameState.Finished, manager.GameState);
     }
 
     [Fact]
@@ -152,13 +165,20 @@ public class LevelFinishTests : TestScene
     }
 
     [Fact]
-    public void EndWhenOutOfBoundsFailsAtOnceWithItsMessageShownOnce()
+    public void EndWhenOutOfBoundsFailsAtOnceWithItsMessageShownOnceAndAgainAfterARestart()
     {
         MakeFollowScene(Finish.EndWhenOutOfBounds);
         Follow(8);
         Assert.Equal(FollowIndicator.DistanceBracket.TooClose, indicator.distance);
         Assert.Equal("Too close, they spotted you!", message.text);
         Assert.Equal(GameResult.Failed, manager.GameResult);
+
+        Engine.Run(2.1f);
+        manager.RestartGame();
+        LoadLevel();
+        Follow(8, 1.2f);
+        Assert.Equal("Too close, they spotted you!", message.text);
+        Assert.Equal(GameState.Finished, manager.GameState);
     }
 
     [Fact]

@@ -179,7 +179,7 @@ namespace ParkingGame.Gameplay
         }
 
         /// <summary>
-        /// Puts every level element back to its start and loads the level again.
+        /// Puts the rig and every level element back to their start and loads the level again.
         /// </summary>
         public void RestartGame()
         {
@@ -187,6 +187,21 @@ namespace ParkingGame.Gameplay
             EndGameAnimation.AnimationFinished -= HandleEndGameAnimationFinished;
             EndGameAnimation.Stop();
             Raise(GameRestart);
+            foreach (TrailerController controller in FindObjectsOfType<TrailerController>())
+            {
+                controller.EnableTrailer(false);
+            }
+            if (Trailers != null)
+            {
+                foreach (Trailer trailer in Trailers)
+                {
+                    trailer.gameObject.SetActive(true);
+                }
+            }
+            if (Vehicle != null)
+            {
+                Vehicle.StartEngine();
+            }
             foreach (LevelElement element in FindObjectsOfType<LevelElement>())
             {
                 element.ResetObjectState();
