@@ -83,8 +83,8 @@ namespace UnityEngine
                 near = Math.Max(near, Math.Min(t1, t2));
                 far = Math.Min(far, Math.Max(t1, t2));
             }
-            if (near > far || far < 0) return false;
-            distance = Math.Max(near, 0);
+            if (near > far || near < 0) return false;
+            distance = near;
             return true;
         }
     }

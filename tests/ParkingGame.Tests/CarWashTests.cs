@@ -84,6 +84,7 @@ public class CarWashTests : TowScene, IDisposable
     public void TheCarIsLinkedDrivenThroughThePhasesAndComesOutClean()
     {
         PlayerInput.Instance.Throttle = 0;
+        cabCollider.gameObject.layer = LayerMask.NameToLayer("Default");
         LoadLevel();
         Assert.Same(dirty, Body());
         Enter();
