@@ -64,6 +64,9 @@ public class MenusTests : TestScene, IDisposable
     {
         SaveScore("level01", VehicleType.Car0, missionButtonState.unlocked, 3);
         SaveScore("level02", VehicleType.Car0, missionButtonState.unlocked, 1);
+        SaveScore("level05", VehicleType.Car0, missionButtonState.unlocked, 2);
+        SaveScore("level06", VehicleType.Car0, missionButtonState.unlocked, 0);
+        new RemotePrefsAndroid().SetInt(IAPItemID.iap_car2.ToString(), 1);
 
         var b = StartMissions();
 
@@ -74,6 +77,8 @@ public class MenusTests : TestScene, IDisposable
         Assert.False(Shows(b[3], missionButtonState.blockedWithVideo));
         Assert.Equal(new[] { 0, 74, 120 }, new[] { b[0].Reward, b[1].Reward, b[2].Reward });
         Assert.Equal("Tow the car to its spot.", b[4].Description);
+        Assert.True(Shows(b[4], missionButtonState.unlockedDrivenSilver));
+        Assert.All(Enum.GetValues<IAPItemID>(), item => Assert.False(StoreManager.Instance.ItemOrDependenciesPurchaseCheck(item)));
         Assert.Equal("level02", GameSettings.Instance.levelSettings.LevelName);
         Assert.True(Shows(b[1], missionButtonState.unlockedSelected));
 
