@@ -156,6 +156,7 @@ public class CarWashTests : TowScene, IDisposable
         recorder.RewindTo(0f);
         recorder.StopRewind();
         Engine.Run(0.5f);
+        wash.gameObject.SendMessage("OnTriggerEnter", Make<WheelCollider>("OtherWheel", Make<Vehicle>("OtherCar").transform));
         Assert.Equal(State.Pre, wash.WashState);
         Assert.Null(Linked());
         Assert.Same(dirty, Body());
