@@ -99,8 +99,9 @@ public class RewindTests : TestScene
         recorder.RewindTo(1.3f);
         Assert.Equal(new Vector3(5, 0, 0), animator.transform.position);
         recorder.StopRewind();
+        var recorded = (AnimatorState)animator.GetComponent<AnimatorStateRecorder>().ObjectState;
         Assert.Equal(2, animator.GetCurrentAnimatorStateInfo(0).fullPathHash);
-        Assert.Equal(0.3f, animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 0.1f);
+        Assert.Equal(recorded.stateNormalizedTime.GetValue(1.3f), animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 0.005f);
         Engine.Run(0.5f);
         Assert.Equal(0.8f, animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 0.1f);
     }
