@@ -63,12 +63,13 @@ public class EngineJobsTests : TestScene
     public void CrashParticlesEmitterWithoutObjectLogsAndPlaysNothing()
     {
         var parent = new GameObject("car").transform;
+        var particles = Make<ParticleSystem>("exhaust", parent);
         var emitter = Make<CrashParticlesEmitter>("emitter", parent);
         var error = new System.IO.StringWriter();
         var old = System.Console.Error;
         System.Console.SetError(error);
         try { emitter.PlayParticles(); } finally { System.Console.SetError(old); }
-        Assert.False(emitter.Init);
+        Assert.False(emitter.Init || particles.isPlaying);
         Assert.Contains("No particles to play! car", error.ToString());
     }
 
