@@ -62,6 +62,19 @@ public class TowLevelTests : TowScene
     }
 
     [Fact]
+    public void AtLevelStartOnlyTheActiveCheckpointIsHighlighted()
+    {
+        var pickup = MakeCheckpoint("Pickup", new Vector3(0, 0, 20), Source.LotusExige);
+        var dropOff = MakeCheckpoint("DropOff", new Vector3(30, 0, 20), Source.None);
+        LoadLevel();
+        Engine.Run(1);
+        Assert.Equal(0.75f, pickup.GetComponentInChildren<FrameVisual>().Color.a);
+        Assert.NotNull(pickup.GetComponentInChildren<iTween>());
+        Assert.False(dropOff.enabled);
+        Assert.Equal(0, dropOff.GetComponentInChildren<FrameVisual>().Color.a);
+    }
+
+    [Fact]
     public void TowStepSpawnsTheCarAndEndsOnHookAndRelease()
     {
         var pickup = MakeCheckpoint("Pickup", new Vector3(0, 0, 20), Source.LotusExige);

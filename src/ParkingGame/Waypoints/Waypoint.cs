@@ -47,6 +47,16 @@ namespace ParkingGame.Waypoints
         {
             GameManager.Instance.VehicleLoaded -= HandleVehicleLoadedForVisual;
             SetupVisual();
+            GameManager.Instance.LevelLoaded += HandleLevelLoadedForState;
+        }
+
+        /// <summary>
+        /// Subscribed on VehicleLoaded, so it runs after the checkpoints' own LevelLoaded handlers
+        /// have found their placement.
+        /// </summary>
+        void HandleLevelLoadedForState()
+        {
+            GameManager.Instance.LevelLoaded -= HandleLevelLoadedForState;
             WaypointManager.Instance.WaypointStateChanged(this);
         }
 
@@ -56,6 +66,7 @@ namespace ParkingGame.Waypoints
             if (GameManager.Instance != null)
             {
                 GameManager.Instance.VehicleLoaded -= HandleVehicleLoadedForVisual;
+                GameManager.Instance.LevelLoaded -= HandleLevelLoadedForState;
             }
             WaypointManager.Instance.RemoveWaypoint(this);
         }
