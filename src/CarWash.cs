@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// The car wash station. It makes a loaded vehicle dirty and waits for it; when the vehicle enters
-/// its trigger it links the wash controller to the car and starts it. Each time the controller
+/// its trigger it puts the car on the path (facing from the first point to the second, on the line
+/// through the first), links the wash controller to the car and starts it. Each time the controller
 /// reaches the next path point the station moves WashState on and runs that point's phase (input
 /// off for phaseDuration seconds; the Wash phase cleans the car); reaching the last point ends the
 /// wash.
@@ -119,6 +120,13 @@ public class CarWash : MonoBehaviour
         if (WashState == CarWashState.Pre && other.GetComponentInParent<Vehicle>() == GameManager.Instance.Vehicle)
         {
             SetWashState(CarWashState.Begin);
+            // The controller drives along the car's forward, so the car is put on the path first.
+            Transform car = GameManager.Instance.Vehicle.transform;
+            Vector3 along = points[1].position - points[0].position;
+            along.y = 0;
+            car.rotation = Quaternion.LookRotation(along);
+            Vector3 side = Vector3.Cross(Vector3.up, along).normalized;
+            car.position -= side * Vector3.Dot(car.position - points[0].position, side);
             CarWashCarController.Instance.SetControllerPosition();
             CarWashCarController.Instance.Activate();
         }

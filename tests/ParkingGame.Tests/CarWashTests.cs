@@ -112,6 +112,18 @@ public class CarWashTests : TowScene, IDisposable
     }
 
     [Fact]
+    public void ACarEnteringOffThePathIsPutOnItAndArrives()
+    {
+        LoadLevel();
+        cab.transform.position = new Vector3(0.3f, 0.5f, 0);
+        cab.transform.rotation = Quaternion.Euler(0, 3, 0);
+        Enter();
+        AssertNear(new Vector3(0, 0.5f, 0), cab.transform.position);
+        Engine.Run(1f);
+        Assert.Equal(State.Entrance, wash.WashState);
+    }
+
+    [Fact]
     public void RewindBeforeTheWashShowsTheCarDirtyAndStoppingLinksItAgain()
     {
         LoadLevel();
