@@ -8,8 +8,8 @@ using UnityEngine;
 /// its trigger it puts the car on the path (facing from the first point to the second, on the line
 /// through the first), links the wash controller to the car and starts it. Each time the controller
 /// reaches the next path point the station moves WashState on and runs that point's phase (input
-/// off for phaseDuration seconds; the Wash phase cleans the car); reaching the last point ends the
-/// wash.
+/// off for phaseDuration seconds; the Entrance phase cleans the car, as a rewind shows it);
+/// reaching the last point ends the wash.
 /// </summary>
 public class CarWash : MonoBehaviour
 {
@@ -156,7 +156,7 @@ public class CarWash : MonoBehaviour
     {
         phaseRunning = true;
         if (PhaseStarted != null) PhaseStarted();
-        if (WashState == CarWashState.Wash && textureSwapper != null) textureSwapper.SetCleanTexture();
+        if (WashState == CarWashState.Entrance && textureSwapper != null) textureSwapper.SetCleanTexture();
         yield return new WaitForSeconds(phaseDuration);
         phaseRunning = false;
         if (PhaseEnded != null) PhaseEnded();

@@ -94,7 +94,7 @@ public class CarWashTests : TowScene, IDisposable
         PlayerInput.Instance.Throttle = 1;
         Engine.Run(0.8f);
         Assert.Equal(State.Entrance, wash.WashState);
-        Assert.Same(dirty, Body());
+        Assert.Same(clean, Body());
         Assert.False(PlayerInput.Instance.IsEnabled);
         AssertNear(Vector3.zero, controller.GetComponent<Rigidbody>().velocity);
         Assert.True(CarWashCameraController.Instance.IsActive);
