@@ -11,6 +11,8 @@ public class CoreTests : TestScene
     public void LevelFlowLoadsWaitsForThrottleRestartsAndEnds()
     {
         var cab = MakeRig();
+        cab.transform.localScale = new Vector3(2, 1, 1);
+        cab.transform.root.rotation = Quaternion.Euler(0, 90, 0);
         var events = new List<string>();
         var manager = Make<GameManager>("GameManager");
         manager.LevelPreload += () => events.Add("preload");
@@ -29,6 +31,7 @@ public class CoreTests : TestScene
         Assert.Equal(6, manager.LevelIndex);
         Assert.Equal(1, manager.VehicleSize.cabBounds.size.z, 3);
         Assert.Equal(2.5f, manager.VehicleSize.totalBounds.size.z, 3);
+        Assert.Equal(90, cab.transform.root.eulerAngles.y, 3);
         Assert.True(manager.IsLevelLoaded && manager.IsGameStarted && !manager.IsLoadingLevel);
         Assert.Equal(GameState.WaitingForPlayer, manager.GameState);
 

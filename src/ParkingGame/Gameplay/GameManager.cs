@@ -115,6 +115,11 @@ namespace ParkingGame.Gameplay
             Trailers = trailers.Length > 0 ? trailers : null;
             if (Vehicle != null)
             {
+                // Measured with the rig unturned, so the sizes are in its own frame: z is the
+                // length along its forward.
+                Transform rig = Vehicle.transform.root;
+                Quaternion rigRotation = rig.rotation;
+                rig.rotation = Quaternion.identity;
                 VehicleBounds size = new VehicleBounds();
                 size.cabBounds = Util.CalculateObjectBounds(Vehicle.gameObject);
                 size.totalBounds = size.cabBounds;
@@ -123,6 +128,7 @@ namespace ParkingGame.Gameplay
                     size.totalBounds.Encapsulate(Util.CalculateObjectBounds(trailer.gameObject));
                 }
                 VehicleSize = size;
+                rig.rotation = rigRotation;
                 Raise(VehicleLoaded);
             }
 
