@@ -144,7 +144,7 @@ public class TowRewindTests : TowScene
     }
 
     [Fact]
-    public void TheCarIsSetBetweenTwoRecordsByTheProgressAndNotBeforeTheFirstRecord()
+    public void TheCarIsSetBetweenTwoRecordsByTheProgressAndToTheFirstRecordBeforeIt()
     {
         Checkpoint("Pickup", new Vector3(0, 0, 20), Source.LotusExige);
         LoadLevel();
@@ -158,7 +158,7 @@ public class TowRewindTests : TowScene
 
         recorder.StartRewind();
         recorder.RewindTo(0);
-        AssertNear(new Vector3(3, 0, 17.75f), car.transform.position);
+        AssertNear(new Vector3(0, 0, 17.75f), car.transform.position);
         recorder.RewindTo(AroundThePush(car, 0.25f));
         AssertNear(new Vector3(0.75f, 0, 17.75f), car.transform.position);
         AssertNear(new Vector3(0, 0.05f, 0), mesh.localPosition);

@@ -109,7 +109,7 @@ namespace ParkingGame.Common
 
         /// <summary>
         /// Sets the object between the last record at or before that time and the one after it;
-        /// nothing when no record is that old.
+        /// to the oldest record when none is that old.
         /// </summary>
         public virtual void SetFrame(float time)
         {
@@ -132,7 +132,12 @@ namespace ParkingGame.Common
             }
             if (record == null)
             {
-                return;
+                if (recordNext == null)
+                {
+                    return;
+                }
+                record = recordNext;
+                recordNext = null;
             }
             float progress = recordNext == null ? 0f : (time - record.FrameTime) / (recordNext.FrameTime - record.FrameTime);
             SetObjectState(record, recordNext, progress);
