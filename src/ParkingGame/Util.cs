@@ -23,12 +23,12 @@ namespace ParkingGame
         }
 
         /// <summary>
-        /// Gives a Standard material the render queue of its blend mode (_Mode: Opaque, Cutout,
-        /// Fade, Transparent).
+        /// Gives a Standard or Standard (Specular setup) material the render queue of its blend
+        /// mode (_Mode: Opaque, Cutout, Fade, Transparent).
         /// </summary>
         public static void setBackStandardShaderRenderQueue(Material material)
         {
-            if (material.shader.name != "Standard" || !material.HasProperty("_Mode"))
+            if ((material.shader.name != "Standard" && material.shader.name != "Standard (Specular setup)") || !material.HasProperty("_Mode"))
             {
                 return;
             }

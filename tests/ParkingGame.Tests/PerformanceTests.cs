@@ -106,10 +106,13 @@ public class PerformanceTests : TestScene
         var fade = new Material(standard);
         fade.SetFloat("_Mode", 2);
         var opaque = new Material(standard);
-        Make<MeshRenderer>("mesh").sharedMaterials = new[] { fade, opaque };
+        var clear = new Material(standard);
+        clear.SetFloat("_Mode", 3);
+        Make<MeshRenderer>("mesh").sharedMaterials = new[] { fade, opaque, clear };
         Make<Vehicle>("car");
         var game = Make<GameManager>("game");
-        var changer = Shaders(ShaderRow("Standard", ChangeShadersOnTargetPerformance.StandardShaderMode.Fade, DevicePerformanceClass.MEDIUM, mobileFade));
+        var changer = Shaders(ShaderRow("Standard", ChangeShadersOnTargetPerformance.StandardShaderMode.Fade, DevicePerformanceClass.MEDIUM, mobileFade),
+            ShaderRow("Standard", ChangeShadersOnTargetPerformance.StandardShaderMode.Transparent, DevicePerformanceClass.MEDIUM, Shader.Find("Standard (Specular setup)")));
         Assert.Same(standard, fade.shader);
 
         Engine.Tick();
@@ -117,6 +120,7 @@ public class PerformanceTests : TestScene
         Assert.True(game.IsLevelLoaded);
         Assert.Same(mobileFade, fade.shader);
         Assert.Same(standard, opaque.shader);
+        Assert.Equal(3000, clear.renderQueue);
 
         game.RestartGame();
         Engine.Tick();
