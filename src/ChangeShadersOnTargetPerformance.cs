@@ -84,6 +84,7 @@ using ParkingGame.Gameplay;
 			if (GameManager.Instance != null) {
 				GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
 			}
+			UnitySceneManager.LoadSceneFinished -= HandleLoadSceneFinished;
 		}
 
 		void HandleLevelLoaded ()

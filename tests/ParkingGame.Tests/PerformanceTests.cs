@@ -1,4 +1,3 @@
-using System;
 using ParkingGame.Gameplay;
 using Performance;
 using UnityEngine;
@@ -130,34 +129,26 @@ public class PerformanceTests : TestScene
     }
 
     [Fact]
-    public void MenuSceneSwapsShadersAtOnceByDeviceTypeFirst()
+    public void MenuSceneSwapsShadersAtOnceByDeviceTypeFirstAndNotOnceDestroyed()
     {
         SetInitialized(true);
         SetDevice("iPad6,7", "Metal");
         var material = new Material(Shader.Find("Test/Legacy"));
-        ChangeShadersOnTargetPerformance changer = null;
         SceneManager.RegisterScene("menu", () =>
         {
             Make<MeshRenderer>("mesh").sharedMaterials = new[] { material };
-            changer = Shaders(ShaderRow("Test/Legacy", ChangeShadersOnTargetPerformance.StandardShaderMode.Opaque,
+            Shaders(ShaderRow("Test/Legacy", ChangeShadersOnTargetPerformance.StandardShaderMode.Opaque,
                 DevicePerformanceClass.HIGH, Shader.Find("Test/High"), iOSDeviceType.iPadPro, Shader.Find("Test/Pro")));
         });
-        try
-        {
-            SceneManager.LoadScene("menu");
-            Engine.Tick();
-            Assert.Same(Shader.Find("Test/Pro"), material.shader);
-        }
-        finally
-        {
-            // The changer stays subscribed to scene loads after it is destroyed.
-            var field = typeof(UnitySceneManager).GetField("LoadSceneFinished", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            var handlers = (Delegate)field.GetValue(null);
-            foreach (var handler in handlers.GetInvocationList())
-            {
-                if ((object)handler.Target == changer) handlers = Delegate.Remove(handlers, handler);
-            }
-            field.SetValue(null, handlers);
-        }
+        SceneManager.LoadScene("menu");
+        Engine.Tick();
+        Assert.Same(Shader.Find("Test/Pro"), material.shader);
+
+        // The next load destroys the changer, which no longer hears it.
+        SceneManager.RegisterScene("menu", () => Make<MeshRenderer>("mesh").sharedMaterials = new[] { material });
+        material.shader = Shader.Find("Test/Legacy");
+        SceneManager.LoadScene("menu");
+        Engine.Tick();
+        Assert.Same(Shader.Find("Test/Legacy"), material.shader);
     }
 }
