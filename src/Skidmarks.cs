@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The trail a wheel leaves on one ground type; VehicleParticleChanger gives a wheel the
-/// skidmarks of the ground it is on.
+/// The skidmarks of one ground type: VehicleParticleChanger hands a wheel the skidmarks of the
+/// ground it is on. It holds nothing and draws no trail.
 /// </summary>
 public class Skidmarks : MonoBehaviour
 {
