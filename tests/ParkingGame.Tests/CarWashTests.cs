@@ -95,7 +95,7 @@ public class CarWashTests : TowScene, IDisposable
         PlayerInput.Instance.Throttle = 1;
         Engine.Run(0.8f);
         Assert.Equal(State.Entrance, wash.WashState);
-        Assert.Same(dirty, Body());
+        Assert.Same(clean, Body());
         Assert.False(PlayerInput.Instance.IsEnabled);
         AssertNear(Vector3.zero, controller.GetComponent<Rigidbody>().velocity);
         Assert.True(CarWashCameraController.Instance.IsActive);
@@ -110,6 +110,18 @@ public class CarWashTests : TowScene, IDisposable
         Assert.Equal(RelativeCameraPosition.Back, carCamera.Position);
         Engine.Tick();
         Assert.Null(Linked());
+    }
+
+    [Fact]
+    public void ACarEnteringOffThePathIsPutOnItAndArrives()
+    {
+        LoadLevel();
+        cab.transform.position = new Vector3(0.3f, 0.5f, 0);
+        cab.transform.rotation = Quaternion.Euler(0, 3, 0);
+        Enter();
+        AssertNear(new Vector3(0, 0.5f, 0), cab.transform.position);
+        Engine.Run(1f);
+        Assert.Equal(State.Entrance, wash.WashState);
     }
 
     [Fact]
