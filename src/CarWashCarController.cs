@@ -393,7 +393,7 @@ public class CarWashCarController : MonoBehaviour
         // if there's been a change of car wash state
         if (carWashState != currentCarWashState)
         {
-            if (textureSwap != null && jointConnected)
+            if (textureSwap != null)
             {
                 // Begin or earlier counts as before washing, so the car looks dirty; later states
                 // look clean.

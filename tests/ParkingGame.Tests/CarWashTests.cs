@@ -128,12 +128,18 @@ public class CarWashTests : TowScene, IDisposable
     public void RewindBeforeTheWashShowsTheCarDirtyAndStoppingLinksItAgain()
     {
         LoadLevel();
+        Engine.Run(0.5f);
         Enter();
         float entered = recorder.RecordedTime;
         Engine.Run(3f);
         Assert.Same(clean, Body());
 
         recorder.StartRewind();
+        recorder.RewindTo(entered + 2.9f);
+        Assert.Equal(State.Wash, controller.currentCarWashState);
+        Assert.Same(clean, Body());
+        recorder.RewindTo(entered - 0.2f);
+        Assert.Same(dirty, Body());
         recorder.RewindTo(entered + 0.3f);
         Engine.Tick();
         Assert.Null(Linked());

@@ -183,20 +183,28 @@ public class SignsAndComicTests : TestScene
         return manager.GetComponentsInChildren<GameObjectAnimation>(true);
     }
 
-    [Fact]
-    public void ComicPlaysTileByTileSkipsToTheEndAndClosesOnceTheLevelHasLoaded()
+    /// <summary>A game with a three-tile comic, restarted once the comic has registered.</summary>
+    static AnimationManager RestartWithComic(out GameManager game)
     {
-        var game = MakeGame();
+        game = MakeGame();
         var manager = MakeLoadingHud(3);
-        var skip = Object.FindObjectOfType<SkipAnimationButton>();
-        var close = Object.FindObjectOfType<EndAnimationButton>();
         Engine.Run(0.9f);
         Assert.False(manager.IsAnimationRegistered);
         Engine.Run(0.1f);
         Assert.True(manager.IsAnimationRegistered);
         Assert.False(manager.gameObject.activeSelf);
-
         game.RestartGame();
+        return manager;
+    }
+
+    [Fact]
+    public void ComicPlaysTileByTileSkipsToTheEndAndClosesOnceTheLevelHasLoaded()
+    {
+        var manager = RestartWithComic(out var game);
+        var skip = Object.FindObjectOfType<SkipAnimationButton>();
+        var close = Object.FindObjectOfType<EndAnimationButton>();
+        int closed = 0;
+        manager.AnimationWindowClosed += () => closed++;
         Assert.True(manager.gameObject.activeSelf);
         var tiles = Tiles(manager);
         Assert.Equal(3, tiles.Length);
@@ -209,6 +217,7 @@ public class SignsAndComicTests : TestScene
         Assert.False(tiles[2].IsPlaying);
         Assert.True(skip.GetComponent<Collider>().enabled);
         Assert.False(close.GetComponent<Collider>().enabled);
+        Assert.False(game.IsLevelLoaded);
 
         skip.HandleColliderTouchUp(new ObserverTouch());
         for (int i = 0; i < 3; i++)
@@ -217,14 +226,34 @@ public class SignsAndComicTests : TestScene
         }
         Assert.False(skip.GetComponent<Collider>().enabled);
         Engine.Tick();
-        Assert.False(close.GetComponent<Collider>().enabled || close.buttonGraphics.activeSelf);
-
-        game.RestartGame();
         Engine.Tick();
+        Assert.True(game.IsLevelLoaded);
         Assert.True(close.GetComponent<Collider>().enabled);
         Assert.True(close.buttonGraphics.activeSelf);
+
+        close.HandleColliderTouchUp(new ObserverTouch());
+        Engine.Tick();
         Assert.False(manager.gameObject.activeSelf);
         Assert.Empty(Tiles(manager));
+        Assert.Equal(1, closed);
+    }
+
+    [Fact]
+    public void ComicLeftToRunToItsEndIsFollowedByTheLevelLoad()
+    {
+        var manager = RestartWithComic(out var game);
+        var close = Object.FindObjectOfType<EndAnimationButton>();
+        bool loadedAtEnd = true;
+        manager.AnimationEnded += () => loadedAtEnd = game.IsLevelLoaded;
+        while (manager.IsAnimationRegistered)
+        {
+            Engine.Tick();
+        }
+        Assert.False(loadedAtEnd);
+        Engine.Tick();
+        Engine.Tick();
+        Assert.True(game.IsLevelLoaded);
+        Assert.True(close.GetComponent<Collider>().enabled);
     }
 
     [Fact]

@@ -99,8 +99,10 @@ namespace ParkingGame.Gameplay
 
         /// <summary>
         /// Plays the loading animation of the scene's AnimationManager, if it has one (the comic
-        /// when one is registered, else the fade held until LevelLoaded). The scene's objects have
-        /// started by the second frame, when the level is taken in.
+        /// when one is registered, else the fade held until LevelLoaded). A comic is waited for: the
+        /// level is taken in on the frame after it ends or is skipped, so the close button, which
+        /// subscribes at the end of that frame, is enabled by LevelLoaded. A fade is not waited for.
+        /// The scene's objects have started by then, at the earliest the second frame.
         /// </summary>
         IEnumerator LoadLevel()
         {
@@ -113,6 +115,10 @@ namespace ParkingGame.Gameplay
             if (AnimationManager.Instance != null)
             {
                 AnimationManager.Instance.PlayAnimation();
+                while (AnimationManager.Instance.IsAnimationRegistered)
+                {
+                    yield return null;
+                }
             }
             yield return null;
 
