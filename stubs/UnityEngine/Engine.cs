@@ -102,7 +102,7 @@ namespace UnityEngine
         {
             foreach (var b in LiveBehaviours().Where(b => !b.started))
             {
-                if (b.started || !b.isActiveAndEnabled) continue;
+                if (!b.isActiveAndEnabled) continue;
                 b.started = true;
                 Send(b, "Start", new object[0], false);
             }
@@ -126,14 +126,14 @@ namespace UnityEngine
             if (behaviour.enabled && component.gameObject.activeInHierarchy) Send(behaviour, "OnEnable", new object[0], false);
         }
 
-        internal static void Activate(GameObject go)
+        static void Activate(GameObject go)
         {
             foreach (var component in go.components.ToList()) Awaken(component);
             foreach (var child in go.transform.children.ToList())
                 if (child.gameObject.activeInHierarchy) Activate(child.gameObject);
         }
 
-        internal static void Deactivate(GameObject go)
+        static void Deactivate(GameObject go)
         {
             foreach (var component in go.components.ToList())
             {
@@ -168,12 +168,17 @@ namespace UnityEngine
         /// coroutine unless the caller takes it.</summary>
         internal static object Send(Behaviour target, string name, object[] args, bool returnRoutine)
         {
-            var method = FindMethod(target.GetType(), name, args.Length) ?? (args.Length == 1 ? FindMethod(target.GetType(), name, 0) : null);
+            var method = FindMethod(target.GetType(), name, args.Length);
+            if (method == null && args.Length == 1)
+            {
+                method = FindMethod(target.GetType(), name, 0);
+                args = new object[0];
+            }
             if (method == null) return null;
             object result;
             try
             {
-                result = method.Invoke(target, method.GetParameters().Length == 0 ? new object[0] : args);
+                result = method.Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {

@@ -39,9 +39,8 @@ namespace UnityEngine
         {
             if (active == value) return;
             bool wasActive = activeInHierarchy;
-            if (wasActive) Engine.Deactivate(this);
             active = value;
-            if (!wasActive && activeInHierarchy) Engine.Activate(this);
+            Engine.ActivationChanged(this, wasActive);
         }
 
         internal T AddComponentInternal<T>(T component) where T : Component
