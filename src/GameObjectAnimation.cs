@@ -14,7 +14,7 @@ public class GameObjectAnimation : MonoBehaviour
 
     public event Action<GameObjectAnimation> AnimationFinished;
 
-    public bool IsPlaying { get; private set; }
+    public bool IsPlaying { get { return running != null; } }
 
     Vector3 positionFrom;
     IEnumerator running;
@@ -46,7 +46,6 @@ public class GameObjectAnimation : MonoBehaviour
             StopCoroutine(running);
             running = null;
         }
-        IsPlaying = false;
     }
 
     public void SetLastFrame()
@@ -57,7 +56,6 @@ public class GameObjectAnimation : MonoBehaviour
     void Run(bool reverse)
     {
         Stop();
-        IsPlaying = true;
         running = Animate(reverse);
         StartCoroutine(running);
     }
@@ -75,7 +73,6 @@ public class GameObjectAnimation : MonoBehaviour
         }
         Apply(reverse ? 0 : 1);
         running = null;
-        IsPlaying = false;
         if (AnimationFinished != null)
         {
             AnimationFinished(this);

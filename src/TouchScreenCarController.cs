@@ -12,10 +12,18 @@ public class TouchScreenCarController : MonoBehaviour
     public float maxSpeed = 10;
     public float acceleration = 5;
 
+    Rigidbody body;
+    Vehicle vehicle;
+
+    void Start()
+    {
+        body = GetComponentInParent<Rigidbody>();
+        vehicle = GetComponentInParent<Vehicle>();
+    }
+
     void FixedUpdate()
     {
-        Rigidbody body = GetComponentInParent<Rigidbody>();
-        if (!canDrive || !GetComponentInParent<Vehicle>().IsEngineRunning)
+        if (!canDrive || !vehicle.IsEngineRunning)
         {
             body.velocity = Vector3.zero;
             return;

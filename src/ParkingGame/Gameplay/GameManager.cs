@@ -36,7 +36,10 @@ namespace ParkingGame.Gameplay
 
         public bool IsLoadingLevel { get; private set; }
         public bool IsLevelLoaded { get; private set; }
-        public bool IsGameStarted { get; private set; }
+        public bool IsGameStarted
+        {
+            get { return GameState == GameState.WaitingForPlayer || GameState == GameState.Playing; }
+        }
         public GameState GameState { get; private set; }
         public GameResult GameResult { get; private set; }
         /// <summary>
@@ -108,7 +111,6 @@ namespace ParkingGame.Gameplay
         {
             IsLoadingLevel = true;
             IsLevelLoaded = false;
-            IsGameStarted = false;
             GameState = GameState.Loading;
             endGameAnimationPlayed = false;
             Raise(LevelPreload);
@@ -157,7 +159,6 @@ namespace ParkingGame.Gameplay
             IsLoadingLevel = false;
             IsLevelLoaded = true;
             Raise(LevelLoaded);
-            IsGameStarted = true;
             GameState = GameState.WaitingForPlayer;
         }
 
@@ -185,7 +186,6 @@ namespace ParkingGame.Gameplay
         void HandleEndGameAnimationFinished(GameObjectAnimation animation)
         {
             EndGameAnimation.AnimationFinished -= HandleEndGameAnimationFinished;
-            IsGameStarted = false;
             GameState = GameState.Finished;
             Raise(GameFinished);
         }
