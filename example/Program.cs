@@ -157,8 +157,7 @@ public static class Program
             {
                 continue;
             }
-            Vector3 local = box.transform.InverseTransformPoint(cab.transform.position) - box.center;
-            bool inside = Mathf.Abs(local.x) <= box.size.x / 2 && Mathf.Abs(local.y) <= box.size.y / 2 && Mathf.Abs(local.z) <= box.size.z / 2;
+            bool inside = new Bounds(box.center, box.size).Contains(box.transform.InverseTransformPoint(cab.transform.position));
             if (inside && triggersEntered.Add(box))
             {
                 box.gameObject.SendMessage("OnTriggerEnter", cabCollider);
