@@ -196,7 +196,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
             if (EndZone() && WaypointManager.Instance.ActiveWaypoint == this && enabled)
             {
                 
-                if (timer != null && !myExtension.IsRegistered)
+                if (!myExtension.IsRegistered)
                 {
                     myExtension.ExtensionStarted += HandleExtensionStarted;
                     myExtension.ExtensionEnded += HandleExtensionEnded;
@@ -297,7 +297,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
             {
                 IsInFinishZone = false;
             }
-            if (timer.text == goText && writeText)
+            if (timer != null && timer.text == goText && writeText)
             {
                 timer.text = string.Empty;
             }
@@ -457,6 +457,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
                     waypointVisualInstance.Visibility = visibility;
                 }
 
+                truckPlacement.SetActive(true);
                 SetVehiclePlacementFrameColor(1f);
 
                 enabled = true;

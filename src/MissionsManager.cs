@@ -184,11 +184,10 @@ public class MissionsManager : MonoBehaviour
 		gameDifficulty = getCurrentGameDifficulty();
 		List<LevelScoreData> scoreData = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, getCurrentCarIndex());
 		Debug.LogError((object)("FirstInit: handleDataLoadedFromCloud gameMode:[" + gameMode + "]/gameDifficulty:[" + gameDifficulty + "]/currentVehicleType:[" + getCurrentCarIndex() + "]"));
-		// Every vehicle is checked against the same score list, which was loaded for the current
-		// vehicle only.
+		// Each vehicle is checked against its own scores.
 		foreach (VehicleType value in Enum.GetValues(typeof(VehicleType)))
 		{
-			LoadFromCloudAndForceUnlockInapps(value, scoreData);
+			LoadFromCloudAndForceUnlockInapps(value, LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, value));
 		}
 		RefreshButtonsListBasedOnCurrentGarageVehicle(getCurrentCarIndex());
 	}
@@ -309,7 +308,7 @@ public class MissionsManager : MonoBehaviour
 		for (int i = 0; i < missionButtons.Count; i++)
 		{
 			// A missing pref counts as "blocked", so levels never written stay blocked.
-			if (missionButtons[i].State != missionButtonState.locked && RemotePrefsAgent.GetString(missionButtons[i].LevelName + "isLockedState" + getCurrentGameDifficulty(), "blocked") == "unlocked" && missionButtons[activeHighlightIndex].StarCount >= missionButtons[i].StarCount)
+			if (missionButtons[i].State != missionButtonState.locked && RemotePrefsAgent.GetString(missionButtons[i].LevelName + "isLockedState" + gameDifficulty, "blocked") == "unlocked" && missionButtons[activeHighlightIndex].StarCount >= missionButtons[i].StarCount)
 			{
 				activeHighlightIndex = i;
 			}
@@ -392,7 +391,6 @@ public class MissionsManager : MonoBehaviour
 	{
 		// Reset each pass so that exactly one blocked button per refresh can offer the video.
 		videoShowed = false;
-		gameDifficulty = getCurrentGameDifficulty();
 		for (int i = 0; i < missionButtons.Count; i++)
 		{
 			// The first button has no predecessor, so it never takes the previous-star route to

@@ -371,7 +371,7 @@ public class TowObject : MonoBehaviour {
 
         if (active)
         {
-            HandleMenuClosed();
+            EnablePlayerInput(true);
             active = false;
         }
 
@@ -417,8 +417,8 @@ public class TowObject : MonoBehaviour {
 			jointToConnectTo.connectedBody = carAnchorRigidbody;
 		}
 
-		// Use local anchor point on other rigidbody
-		Vector3 newAnchor = myTransform.InverseTransformPoint(carAnchorPoint.position);
+		// Use local anchor point on other rigidbody, or the world point when there is none
+		Vector3 newAnchor = jointToConnectTo.connectedBody != null ? jointToConnectTo.connectedBody.transform.InverseTransformPoint(carAnchorPoint.position) : carAnchorPoint.position;
 		jointToConnectTo.connectedAnchor = newAnchor;
 		// Get distance between two anchor points
 		jointToConnectTo.maxDistance = Vector3.Distance

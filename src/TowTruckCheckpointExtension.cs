@@ -245,9 +245,9 @@ public class TowTruckCheckpointExtension : MonoBehaviour, ICheckpointExtension {
 		if(myTowObject != null && IsRegistered){
 			SignToEvents(false);
 		}
-		//destroy the object
-		if(myTowObject != null)
-			Destroy(myTowObject);
+		//destroy the spawned object; the trailer's own one stays
+		if(myTowObject != null && towObjectToSpawn != TowObjectSource.None)
+			Destroy(myTowObject.gameObject);
 
 		//unsubscribe from events
 		if(ParkingGame.Gameplay.GameManager.Instance != null){

@@ -50,6 +50,7 @@ public class TrailerController : MonoBehaviour {
 	}
 
 	void HandleLevelLoaded(){
+		EnableTrailer(false);
 		myTrailer.gameObject.SetActive(false);
 	}
 

@@ -34,9 +34,8 @@ namespace RemotePrefs
 
         public bool isAvailable
         {
-            // Only Loaded counts. After any later Synchronizing or Synchronized notice this
-            // reports false.
-            get { return currentSaveState == ValtaRo.SDK.NativeDataStorage.SystemState.Loaded; }
+            // Loaded, and the Synchronizing and Synchronized notices that follow a write, count.
+            get { return currentSaveState == ValtaRo.SDK.NativeDataStorage.SystemState.Loaded || currentSaveState == ValtaRo.SDK.NativeDataStorage.SystemState.Synchronizing || currentSaveState == ValtaRo.SDK.NativeDataStorage.SystemState.Synchronized; }
         }
 
         public void Synchronize()

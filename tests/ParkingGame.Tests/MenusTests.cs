@@ -86,9 +86,12 @@ public class MenusTests : TestScene, IDisposable
         Assert.Equal("level01", GameSettings.Instance.levelSettings.LevelName);
         Assert.True(Shows(b[0], missionButtonState.unlockedSelected) && !Shows(b[1], missionButtonState.unlockedSelected));
 
+        RemotePrefsAgent.SetString("level03isLockedStateHard", "unlocked");
+        RemotePrefsAgent.SetString("level05isLockedStateHard", "blocked");
         MissionsManager.instance.RefreshBasedOnGameDifficulty(GameDifficulty.Hard);
         Assert.Equal(100, b[0].Reward);
-        Assert.True(Shows(b[0], missionButtonState.unlocked));
+        Assert.True(Shows(b[0], missionButtonState.unlocked) && Shows(b[2], missionButtonState.unlocked));
+        Assert.Equal("level03", GameSettings.Instance.levelSettings.LevelName);
     }
 
     [Fact]
@@ -214,6 +217,7 @@ public class MenusTests : TestScene, IDisposable
             Assert.True(loaded);
             prefs.SetString("name", "tow");
             prefs.SetFloat("volume", 0.75f);
+            Assert.True(prefs.isAvailable);
 
             NativeDataStorage.Restart();
             loaded = false;

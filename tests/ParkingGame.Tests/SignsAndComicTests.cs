@@ -106,6 +106,7 @@ public class SignsAndComicTests : TestScene
         Assert.Equal(Hidden, icon.gameObject.layer);
 
         game.RestartGame();
+        Send(zone, "OnTriggerExit", front);
         Send(zone, "OnTriggerEnter", front);
         Engine.Run(0.6f);
         Assert.Equal(Gui, icon.gameObject.layer);

@@ -79,9 +79,12 @@ public class TowLevelTests : TowScene
     {
         var pickup = MakeCheckpoint("Pickup", new Vector3(0, 0, 20), Source.LotusExige);
         var dropOff = MakeCheckpoint("DropOff", new Vector3(30, 0, 20), Source.None);
+        dropOff.timerObj = null;
         LoadLevel();
         var car = SpawnedCar();
         AssertNear(new Vector3(0, 0, 17.75f), car.transform.position);
+        var dropOffCab = dropOff.GetComponent<Vehicles.VehicleVisualPlacement>().cabOutline;
+        Assert.False(dropOffCab.activeSelf);
 
         Park(pickup, Vector3.zero);
         Engine.Tick();
@@ -91,6 +94,7 @@ public class TowLevelTests : TowScene
         Tap();
         Assert.True(pickup.IsVisited);
         Assert.Same(dropOff, WaypointManager.Instance.ActiveWaypoint);
+        Assert.True(dropOffCab.activeSelf);
         Engine.Run(4.5f);
         Assert.Equal(TowedObjectState.Hooked, car.TowState);
         Assert.Equal("CONTINUE YOUR ROUTE", counter.GetText());
@@ -108,6 +112,16 @@ public class TowLevelTests : TowScene
         Assert.Equal("CONTINUE YOUR ROUTE", counter.GetText());
         Assert.Equal("GearUp", heardGear);
         Assert.True(WaypointManager.Instance.VisitedAll);
+        dropOff.gameObject.SendMessage("OnTriggerExit", cabCollider);
+        Assert.False(dropOff.IsInFinishZone);
+
+        var carObject = car.gameObject;
+        Object.Destroy(dropOff.gameObject);
+        Engine.Tick();
+        Assert.True(car != null);
+        Object.Destroy(pickup.gameObject);
+        Engine.Tick();
+        Assert.True(carObject == null);
     }
 
     [Fact]
@@ -123,6 +137,7 @@ public class TowLevelTests : TowScene
         Engine.Tick();
         Engine.Tick();
         Tap();
+        AssertNear(Vector3.zero, joint.connectedAnchor);
         Assert.Equal(TowedObjectState.Busy, car.TowState);
         Assert.True(trailer.gameObject.activeSelf);
         Assert.False(PlayerInput.Instance.IsEnabled || cab.GetComponent<TouchScreenCarController>().canDrive);
@@ -170,6 +185,12 @@ public class TowLevelTests : TowScene
         LoadLevel();
         Assert.Equal(TowedObjectState.Free, car.TowState);
         Hook(pickup, car);
+
+        car.SignUpToButton();
+        Tap();
+        manager.RestartGame();
+        Assert.False(DragObserver.BlockTouches);
+        Assert.True(DragObserver.Instance.Cam.enabled && cab.GetComponent<TouchScreenCarController>().canDrive);
     }
 
     void Hook(ExtendableCheckpoint pickup, TowObject car)

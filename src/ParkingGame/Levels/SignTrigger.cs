@@ -115,6 +115,12 @@ namespace ParkingGame.Levels
 				return;
 			}
 			
+			// An exit whose entry was ignored or counted before a reset leaves the count at zero.
+			if (colliderCount == 0)
+			{
+				return;
+			}
+			
 			colliderCount --;
 			
 			// Only the last collider to leave hides the sign and marks it as played.
