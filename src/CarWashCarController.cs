@@ -122,6 +122,7 @@ public class CarWashCarController : MonoBehaviour
             activeCarWash.PhaseStarted -= ActiveCarWash_PhaseStarted;
             activeCarWash.PhaseEnded -= ActiveCarWash_PhaseEnded;
             activeCarWash.WashEnded -= ActiveCarWash_WashEnded;
+            activeCarWash.StateChanged -= ActiveCarWash_StateChanged;
         }
     }
 

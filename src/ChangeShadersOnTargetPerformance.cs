@@ -75,6 +75,7 @@ using ParkingGame.Gameplay;
 			if (obj == "menu") {
 				LevelLoaded ();
 			} else if (GameManager.Instance != null) {
+				GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
 				GameManager.Instance.LevelLoaded += HandleLevelLoaded;
 			}
 		}

@@ -41,7 +41,7 @@ public class CrashParticlesEmitter : MonoBehaviour
     {
         if (_myParticles == null || _myParticles.Length == 0)
         {
-            Debug.LogError("No particles to play! " + transform.parent.name);
+            Debug.LogError("No particles to play! " + (transform.parent != null ? transform.parent.name : name));
             return;
         }
 

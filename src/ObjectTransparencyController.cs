@@ -114,6 +114,10 @@ public class ObjectTransparencyController : MonoBehaviour
         // With materials null, SetTransparency changes nothing until Init runs again.
         materials = null;
         colorMaterial = null;
+        if (materialSwapper != null)
+        {
+            materialSwapper.ChangedMaterial -= MaterialSwapper_ChangedMaterial;
+        }
         materialSwapper = null;
         newColorMatColor = Color.cyan;
     }

@@ -210,14 +210,12 @@ namespace ParkingGame.Levels
                 radarComponent.objectType = Radar3DObjectType.TARGET;
                 radarComponent.alwaysShowOnRadar = true;
                 radarComponent.updateRadarPosition = true;
+                InitIndicators();
             }
             else
             {
                 Debug.Log("Ghost Car is NULL!");
             }
-            // Still called when the ghost car is null, in which case InitIndicators fails on the
-            // null followedVehicle.
-            InitIndicators();
         }
 
         void HandlePlaybackEnded()

@@ -72,11 +72,11 @@ namespace ParkingGame.Levels
 			{
 				trigger.TriggerEnter -= HandleTriggerEnter;
 				trigger.TriggerExit -= HandleTriggerExit;
+			}
 			
-				if (GameManager.Instance != null)
-				{
-					GameManager.Instance.GameRestart -= HandleGameRestart;
-				}
+			if (GameManager.Instance != null)
+			{
+				GameManager.Instance.GameRestart -= HandleGameRestart;
 			}
 		}
 		
