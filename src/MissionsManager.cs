@@ -182,7 +182,6 @@ public class MissionsManager : MonoBehaviour
 	{
 		gameMode = GameMode.Template;
 		gameDifficulty = getCurrentGameDifficulty();
-		List<LevelScoreData> scoreData = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, getCurrentCarIndex());
 		Debug.LogError((object)("FirstInit: handleDataLoadedFromCloud gameMode:[" + gameMode + "]/gameDifficulty:[" + gameDifficulty + "]/currentVehicleType:[" + getCurrentCarIndex() + "]"));
 		// Each vehicle is checked against its own scores.
 		foreach (VehicleType value in Enum.GetValues(typeof(VehicleType)))

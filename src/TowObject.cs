@@ -372,7 +372,6 @@ public class TowObject : MonoBehaviour {
         if (active)
         {
             EnablePlayerInput(true);
-            active = false;
         }
 
         if (activeCoroutine != null)
