@@ -51,15 +51,15 @@ public class MissionsManager : MonoBehaviour
 		levels = LevelDataManager.Instance.GetLevelList(gameMode);
 		// A configured interval of zero or less becomes 1, so a bad config value still gives a
 		// positive interval.
-		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, SimpleConfigurationParameters.LevelUnlockInterval, out var o))
+		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, SimpleConfigurationParameters.LevelUnlockInterval, out var interval))
 		{
-			tmpInterval = (int)o;
+			tmpInterval = (int)interval;
 			if (tmpInterval <= 0)
 			{
 				tmpInterval = 1;
 			}
 		}
-		Debug.LogError((object)("FirstInit: isFirstInitRequired:[" + PlayerPrefs.GetString("isFirstInitRequired", "True") + "]"));
+		Debug.LogError("FirstInit: isFirstInitRequired:[" + PlayerPrefs.GetString("isFirstInitRequired", "True") + "]");
 		if (Garage.GarageConfigDataManager.Instance != null)
 		{
 			Garage.GarageConfigDataManager.Instance.Config.CurrentGarageVehicleTypeChanged += RefreshButtonsListBasedOnCurrentGarageVehicle;
@@ -71,7 +71,7 @@ public class MissionsManager : MonoBehaviour
 		}
 		else
 		{
-			Debug.LogError((object)"ab test manager is null ");
+			Debug.LogError("ab test manager is null ");
 		}
 		if (LevelScoreDataManager.Instance != null)
 		{
@@ -125,36 +125,36 @@ public class MissionsManager : MonoBehaviour
 	private void FirstInit()
 	{
 		gameDifficulty = getCurrentGameDifficulty();
-		Debug.LogError((object)("FirstInit: gameMode:[" + gameMode + "] gameDifficulty:[" + gameDifficulty + "] vehicle:[" + VehicleType.Car0 + "]"));
+		Debug.LogError("FirstInit: gameMode:[" + gameMode + "] gameDifficulty:[" + gameDifficulty + "] vehicle:[" + VehicleType.Car0 + "]");
 		List<LevelScoreData> scoreData = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, VehicleType.Car0);
 		levels = LevelDataManager.Instance.GetLevelList(gameMode);
 		if (RemotePrefsAgent.GetString("isFirstNewInstall", "True") == "True")
 		{
 			RemotePrefsAgent.SetString("isFirstNewInstall", "False");
-			Debug.LogError((object)("FirstInit: isFirstNewInstall = true ValtaRo.SDK.NativeDataStorage.TypeOfUser:[" + ValtaRo.SDK.NativeDataStorage.TypeOfUser + "]"));
+			Debug.LogError("FirstInit: isFirstNewInstall = true ValtaRo.SDK.NativeDataStorage.TypeOfUser:[" + ValtaRo.SDK.NativeDataStorage.TypeOfUser + "]");
 			if (ValtaRo.SDK.NativeDataStorage.TypeOfUser != ValtaRo.SDK.NativeDataStorage.UserType.NEWUSER)
 			{
-				foreach (GameDifficulty value2 in Enum.GetValues(typeof(GameDifficulty)))
+				foreach (GameDifficulty difficulty in Enum.GetValues(typeof(GameDifficulty)))
 				{
-					RemotePrefsAgent.SetString(levels[0] + "isLockedState" + value2, "unlocked");
-					for (int l = 1; l < levels.Length; l++)
+					RemotePrefsAgent.SetString(levels[0] + "isLockedState" + difficulty, "unlocked");
+					for (int i = 1; i < levels.Length; i++)
 					{
-						RemotePrefsAgent.SetString(levels[l] + "isLockedState" + value2, "blocked");
+						RemotePrefsAgent.SetString(levels[i] + "isLockedState" + difficulty, "blocked");
 					}
 				}
 			}
 			else
 			{
-				foreach (GameDifficulty value3 in Enum.GetValues(typeof(GameDifficulty)))
+				foreach (GameDifficulty difficulty in Enum.GetValues(typeof(GameDifficulty)))
 				{
 					// Scores are loaded for Car0 at one difficulty, yet the result is written for
 					// every difficulty. This assumes scoreData is no longer than levels.
-					for (int l2 = 0; l2 < scoreData.Count; l2++)
+					for (int i = 0; i < scoreData.Count; i++)
 					{
-						Debug.LogError((object)("FirstInit: i:[" + l2 + "] scoreData[i].LevelState:[" + scoreData[l2].LevelState + "]"));
-						if (scoreData[l2].LevelState != 0)
+						Debug.LogError("FirstInit: i:[" + i + "] scoreData[i].LevelState:[" + scoreData[i].LevelState + "]");
+						if (scoreData[i].LevelState != 0)
 						{
-							RemotePrefsAgent.SetString(levels[l2] + "isLockedState" + value3, "unlocked");
+							RemotePrefsAgent.SetString(levels[i] + "isLockedState" + difficulty, "unlocked");
 						}
 					}
 				}
@@ -163,7 +163,7 @@ public class MissionsManager : MonoBehaviour
 		}
 		else
 		{
-			Debug.LogError((object)"FirstInit: isFirstNewInstall = false");
+			Debug.LogError("FirstInit: isFirstNewInstall = false");
 			handleDataLoadedFromCloud();
 		}
 	}
@@ -174,7 +174,7 @@ public class MissionsManager : MonoBehaviour
 
 	private void handleOfficialVariantChanged(ABVariants variants)
 	{
-		Debug.LogError((object)"/////////////////////////////////// official variant changed to handle it in mission manager");
+		Debug.LogError("/////////////////////////////////// official variant changed to handle it in mission manager");
 		RefreshButtonsListBasedOnCurrentGarageVehicle(getCurrentCarIndex());
 	}
 
@@ -182,11 +182,11 @@ public class MissionsManager : MonoBehaviour
 	{
 		gameMode = GameMode.Template;
 		gameDifficulty = getCurrentGameDifficulty();
-		Debug.LogError((object)("FirstInit: handleDataLoadedFromCloud gameMode:[" + gameMode + "]/gameDifficulty:[" + gameDifficulty + "]/currentVehicleType:[" + getCurrentCarIndex() + "]"));
+		Debug.LogError("FirstInit: handleDataLoadedFromCloud gameMode:[" + gameMode + "]/gameDifficulty:[" + gameDifficulty + "]/currentVehicleType:[" + getCurrentCarIndex() + "]");
 		// Each vehicle is checked against its own scores.
-		foreach (VehicleType value in Enum.GetValues(typeof(VehicleType)))
+		foreach (VehicleType vehicle in Enum.GetValues(typeof(VehicleType)))
 		{
-			LoadFromCloudAndForceUnlockInapps(value, LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, value));
+			LoadFromCloudAndForceUnlockInapps(vehicle, LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, vehicle));
 		}
 		RefreshButtonsListBasedOnCurrentGarageVehicle(getCurrentCarIndex());
 	}
@@ -206,17 +206,15 @@ public class MissionsManager : MonoBehaviour
 	/// </summary>
 	private void LoadFromCloudAndForceUnlockInapps(VehicleType vehicle, List<LevelScoreData> scoreData)
 	{
-		bool num = IAP.IAPStoreData.vehiclesToIAPsMap.TryGetValue(vehicle, out var value);
-		if (num && !IAP.StoreManager.Instance.ItemOrDependenciesPurchaseCheck(value))
+		if (IAP.IAPStoreData.vehiclesToIAPsMap.TryGetValue(vehicle, out var iap) && !IAP.StoreManager.Instance.ItemOrDependenciesPurchaseCheck(iap))
 		{
-			int @int = RemotePrefsAgent.GetInt(value.ToString(), 0);
-			if (@int != 0)
+			if (RemotePrefsAgent.GetInt(iap.ToString(), 0) != 0)
 			{
-				IAP.StoreManager.Instance.ForceUnlockFakeIAP(value);
+				IAP.StoreManager.Instance.ForceUnlockFakeIAP(iap);
 			}
 			else if (scoreData[(int)vehicle * 5].LevelState != 0)
 			{
-				IAP.StoreManager.Instance.ForceUnlockFakeIAP(value);
+				IAP.StoreManager.Instance.ForceUnlockFakeIAP(iap);
 			}
 		}
 	}
@@ -233,17 +231,17 @@ public class MissionsManager : MonoBehaviour
 		gameDifficulty = getCurrentGameDifficulty();
 		gameMode = GameMode.Template;
 		levels = LevelDataManager.Instance.GetLevelList(gameMode);
-		List<LevelScoreData> list = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, vehicle);
-		int value = (int)vehicle;
+		List<LevelScoreData> scoreData = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, vehicle);
+		int vehicleIndex = (int)vehicle;
 		// Assumes both lists hold at least 5 * vehicle + buttonCount entries. For example, vehicle
 		// 2 with 5 buttons reads indices 10 to 14.
 		for (int i = 0; i < missionButtons.Count; i++)
 		{
-			Debug.LogError((object)("i" + i));
-			Debug.LogError((object)("vehicleIndex" + value));
-			Debug.LogError((object)("levels.Length" + levels.Length));
-			Debug.LogError((object)("**********************" + list[5 * value + i].StarCount + " " + list[5 * value + i].LevelState + " " + RemotePrefsAgent.GetString(levels[5 * value + i] + "isLockedState" + gameDifficulty)));
-			InjectLevelDataToMisisonButton(levels[5 * value + i], missionButtons[i], list[5 * value + i]);
+			Debug.LogError("i" + i);
+			Debug.LogError("vehicleIndex" + vehicleIndex);
+			Debug.LogError("levels.Length" + levels.Length);
+			Debug.LogError("**********************" + scoreData[5 * vehicleIndex + i].StarCount + " " + scoreData[5 * vehicleIndex + i].LevelState + " " + RemotePrefsAgent.GetString(levels[5 * vehicleIndex + i] + "isLockedState" + gameDifficulty));
+			InjectLevelDataToMisisonButton(levels[5 * vehicleIndex + i], missionButtons[i], scoreData[5 * vehicleIndex + i]);
 		}
 		RefreshLevelsBlockingObject();
 		SetCurrentHighlitedMission();
@@ -286,11 +284,11 @@ public class MissionsManager : MonoBehaviour
 
 	private void HandleVehicleBoughtFromCurrencyMenus()
 	{
-		foreach (GameDifficulty value in Enum.GetValues(typeof(GameDifficulty)))
+		foreach (GameDifficulty difficulty in Enum.GetValues(typeof(GameDifficulty)))
 		{
 			// This uses the current garage vehicle, not a vehicle passed in, so the bought vehicle
 			// must already be current when the event fires.
-			RemotePrefsAgent.SetString(levels[5 * (int)getCurrentCarIndex()] + "isLockedState" + value, "unlocked");
+			RemotePrefsAgent.SetString(levels[5 * (int)getCurrentCarIndex()] + "isLockedState" + difficulty, "unlocked");
 		}
 		RemotePrefsAgent.Save();
 		RefreshButtonsListBasedOnCurrentGarageVehicle(getCurrentCarIndex());
@@ -348,9 +346,9 @@ public class MissionsManager : MonoBehaviour
 
 	public void handleLevelBlockerUnlocked(string levelName)
 	{
-		foreach (GameDifficulty value in Enum.GetValues(typeof(GameDifficulty)))
+		foreach (GameDifficulty difficulty in Enum.GetValues(typeof(GameDifficulty)))
 		{
-			RemotePrefsAgent.SetString(levelName + "isLockedState" + value, "unlocked");
+			RemotePrefsAgent.SetString(levelName + "isLockedState" + difficulty, "unlocked");
 		}
 		RemotePrefsAgent.Save();
 		RefreshLevelsBlockingObject();
@@ -372,9 +370,9 @@ public class MissionsManager : MonoBehaviour
 		}
 	}
 
-	private void OnApplicationPause(bool b)
+	private void OnApplicationPause(bool paused)
 	{
-		if (!b)
+		if (!paused)
 		{
 			RefreshButtonsListBasedOnCurrentGarageVehicle(getCurrentCarIndex());
 		}
@@ -405,7 +403,7 @@ public class MissionsManager : MonoBehaviour
 						continue;
 					}
 					missionButtons[i].DeactiveAllStates();
-					Debug.LogError((object)"hiding all states and show others");
+					Debug.LogError("hiding all states and show others");
 					missionButtons[i].SetActiveState(missionButtonState.blockedWithoutVideo);
 				}
 				else
@@ -417,7 +415,7 @@ public class MissionsManager : MonoBehaviour
 			else if (RemotePrefsAgent.GetString(missionButtons[i].LevelName + "isLockedState" + gameDifficulty, "blocked") != "blocked")
 			{
 				missionButtons[i].DeactiveAllStates();
-				Debug.LogError((object)"hide all stars and ");
+				Debug.LogError("hide all stars and ");
 				missionButtons[i].setProperStateDependOnStarsCount();
 			}
 			else if (i > 0)
@@ -466,12 +464,12 @@ public class MissionsManager : MonoBehaviour
 		gameMode = GameMode.Template;
 		levels = LevelDataManager.Instance.GetLevelList(gameMode);
 		gameDifficulty = difficulty;
-		Debug.LogError((object)("RefreshButtonsListBasedOnCurrentGarageVehicle: gameMode:[" + gameMode + "] gameDifficulty:[" + gameDifficulty + "] vehicle:[]"));
-		List<LevelScoreData> list = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, getCurrentCarIndex());
-		int value = (int)getCurrentCarIndex();
+		Debug.LogError("RefreshButtonsListBasedOnCurrentGarageVehicle: gameMode:[" + gameMode + "] gameDifficulty:[" + gameDifficulty + "] vehicle:[]");
+		List<LevelScoreData> scoreData = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, getCurrentCarIndex());
+		int vehicleIndex = (int)getCurrentCarIndex();
 		for (int i = 0; i < missionButtons.Count; i++)
 		{
-			InjectLevelDataToMisisonButton(levels[5 * value + i], missionButtons[i], list[5 * value + i]);
+			InjectLevelDataToMisisonButton(levels[5 * vehicleIndex + i], missionButtons[i], scoreData[5 * vehicleIndex + i]);
 		}
 		RefreshLevelsBlockingObject();
 		SetCurrentHighlitedMission();
@@ -480,19 +478,18 @@ public class MissionsManager : MonoBehaviour
 
 	private void unlockBlockingObjectPrefForBoughtVehicle(VehicleType vehicleType)
 	{
-		int num = (int)vehicleType;
-		RemotePrefsAgent.SetString(levels[5 * num] + "isLockedState" + gameDifficulty, "unlocked");
+		RemotePrefsAgent.SetString(levels[5 * (int)vehicleType] + "isLockedState" + gameDifficulty, "unlocked");
 		RemotePrefsAgent.Save();
 	}
 
 	private void unlockFirstLevelsForAllCars()
 	{
-		Debug.LogError((object)"FirstInit: unlockFirstLevelsForAllCars ");
-		foreach (VehicleType value in Enum.GetValues(typeof(VehicleType)))
+		Debug.LogError("FirstInit: unlockFirstLevelsForAllCars ");
+		foreach (VehicleType vehicle in Enum.GetValues(typeof(VehicleType)))
 		{
-			foreach (GameDifficulty value2 in Enum.GetValues(typeof(GameDifficulty)))
+			foreach (GameDifficulty difficulty in Enum.GetValues(typeof(GameDifficulty)))
 			{
-				RemotePrefsAgent.SetString(levels[5 * (int)value] + "isLockedState" + value2, "unlocked");
+				RemotePrefsAgent.SetString(levels[5 * (int)vehicle] + "isLockedState" + difficulty, "unlocked");
 			}
 		}
 		RemotePrefsAgent.Save();
@@ -526,15 +523,15 @@ public class MissionsManager : MonoBehaviour
 		missionButton.StarCount = data.StarCount;
 		missionButton.gameObject.name = name;
 		missionButton.Time = data.TimeBest;
-		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, name, "description", out var o))
+		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, name, "description", out var parameterValue))
 		{
-			missionButton.Description = (string)o;
+			missionButton.Description = (string)parameterValue;
 		}
 		else
 		{
 			missionButton.Description = "N/A";
 		}
-		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, name, "reward", out o))
+		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, name, "reward", out parameterValue))
 		{
 			if (data.StarCount >= 3)
 			{
@@ -545,16 +542,16 @@ public class MissionsManager : MonoBehaviour
 				// The remaining reward shrinks by a third per star, using integer division. For
 				// example, a reward of 100 with 1 star gives 100 - 33 = 67, and with 2 stars gives
 				// 100 - 66 = 34.
-				missionButton.Reward = (int)o - (int)o * data.StarCount / 3;
+				missionButton.Reward = (int)parameterValue - (int)parameterValue * data.StarCount / 3;
 			}
 		}
 		else
 		{
 			missionButton.Reward = 0;
 		}
-		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, name, "distance", out o))
+		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, name, "distance", out parameterValue))
 		{
-			missionButton.Distance = (float)o;
+			missionButton.Distance = (float)parameterValue;
 		}
 		else
 		{
