@@ -17,16 +17,16 @@ public class ShowWithInternetReady : MonoBehaviour
 		{
 			if (PluginManager.IsPluginManagerReady)
 			{
-				base.gameObject.SetActive(showWithInternetReady);
+				gameObject.SetActive(showWithInternetReady);
 			}
 			else
 			{
-				base.gameObject.SetActive(!showWithInternetReady);
+				gameObject.SetActive(!showWithInternetReady);
 			}
 		}
 		else
 		{
-			base.gameObject.SetActive(!showWithInternetReady);
+			gameObject.SetActive(!showWithInternetReady);
 		}
 	}
 }

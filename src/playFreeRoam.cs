@@ -60,39 +60,39 @@ public class PlayFreeRoam : MonoBehaviour
 		if (!PluginManagerUtil.GetRemoteParamBool(RemoteParamName.FORCE_FREEROAM_UNLOCK, false))
 		{
 			int remoteParameterInt = PluginManagerUtil.GetRemoteParameterInt(RemoteParamName.VEHICLE_COUNT_TO_UNLOCK_FREEROAM, 2);
-			int num = UnlockedVehicleCount();
-			if (num >= remoteParameterInt)
+			int unlockedCount = UnlockedVehicleCount();
+			if (unlockedCount >= remoteParameterInt)
 			{
-				SetState(state: true);
+				SetState(true);
 				return;
 			}
-			SetState(state: false);
+			SetState(false);
 			if (remainingCount != null)
 			{
 				// Shows how many more vehicles are needed. For example, a threshold of 2 with 1
 				// owned shows "1".
-				remainingCount.Text = (remoteParameterInt - num).ToString();
+				remainingCount.Text = (remoteParameterInt - unlockedCount).ToString();
 			}
 		}
 		else
 		{
-			SetState(state: true);
+			SetState(true);
 		}
 	}
 
 	private int UnlockedVehicleCount()
 	{
 		IAP.IAPItemID _iapID;
-		int num = 0;
+		int count = 0;
 		// Checks vehicle types 0 to 9 only. A type without an IAP mapping never counts as owned.
 		for (int i = 0; i < 10; i++)
 		{
 			if (CheckVehcileUnlocked((VehicleType)i, out _iapID))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	private bool CheckVehcileUnlocked(VehicleType v)
