@@ -107,7 +107,7 @@ public class CarWashCarController : MonoBehaviour
         myTransform = transform;
 
         // Only the Default layer counts as ground for the height raycasts.
-        layerMaskToCollideWith = 1 << LayerMask.NameToLayer("Default"); ;
+        layerMaskToCollideWith = 1 << LayerMask.NameToLayer("Default");
     }
 
     void OnDestroy()
@@ -194,7 +194,7 @@ public class CarWashCarController : MonoBehaviour
     {
         myRigidbody.isKinematic = false;
         // Each call adds a new joint, so DisconnectJoint must run before reconnecting.
-        myCharacterJoint = (CharacterJoint)gameObject.AddComponent<CharacterJoint>();
+        myCharacterJoint = gameObject.AddComponent<CharacterJoint>();
         myCharacterJoint.autoConfigureConnectedAnchor = true;
 
         myCharacterJoint.connectedBody = carRigidbody;
@@ -208,7 +208,6 @@ public class CarWashCarController : MonoBehaviour
     {
         if (val)
         {
-            // StateChanged is subscribed here but not removed in OnDestroy.
             activeCarWash = CarWash.Instance;
             activeCarWash.PhaseStarted += ActiveCarWash_PhaseStarted;
             activeCarWash.PhaseEnded += ActiveCarWash_PhaseEnded;

@@ -215,8 +215,7 @@ using ParkingGame.Gameplay;
 					for (int j = 0; j < shaderQualityChange[i].shaderDeviceTypePair.Length; j++) {
 						if (!deviceParams.Exists (l => l.deviceIdentifier == shaderQualityChange[i].shaderDeviceTypePair[j].deviceType.ToString ())) {
 							Performance.DisabledDeviceParam newDeviceParams = new Performance.DisabledDeviceParam ();
-							string str = shaderQualityChange[i].shaderDeviceTypePair[j].deviceType.ToString ();
-							newDeviceParams.deviceIdentifier = str;
+							newDeviceParams.deviceIdentifier = shaderQualityChange[i].shaderDeviceTypePair[j].deviceType.ToString ();
 							newDeviceParams.parameters = new Dictionary<string, string> ();
 							newDeviceParams.parameters [deviceTypeChanged] = shaderQualityChange [i].shaderDeviceTypePair [j].deviceType.ToString ();
 							deviceParams.Add (newDeviceParams);

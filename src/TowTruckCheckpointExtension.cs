@@ -221,7 +221,7 @@ public class TowTruckCheckpointExtension : MonoBehaviour, ICheckpointExtension {
 			}
 
 			// Instantiate the actual object
-			objToSpawn = Instantiate(objToSpawn) as GameObject;
+			objToSpawn = Instantiate(objToSpawn);
 			myTowObject = objToSpawn.GetComponent<TowObject>(); // may be null if objToSpawn doesn't have the proper components!
 			objToSpawn.transform.rotation = transform.rotation;
 			objToSpawn.transform.position = transform.position;
