@@ -68,29 +68,29 @@ public class MenusTests : TestScene, IDisposable
         SaveScore("level06", VehicleType.Car0, missionButtonState.unlocked, 0);
         new RemotePrefsAndroid().SetInt(IAPItemID.iap_car2.ToString(), 1);
 
-        var b = StartMissions();
+        var buttons = StartMissions();
 
         Assert.Equal("unlocked", RemotePrefsAgent.GetString("level02isLockedStateHard"));
         Assert.Equal("", RemotePrefsAgent.GetString("level03isLockedStateHard"));
-        Assert.True(Shows(b[0], missionButtonState.unlockedDrivenGold) && Shows(b[1], missionButtonState.unlockedDrivenBronze));
-        Assert.True(Shows(b[2], missionButtonState.unlocked) && Shows(b[3], missionButtonState.blockedWithoutVideo));
-        Assert.False(Shows(b[3], missionButtonState.blockedWithVideo));
-        Assert.Equal(new[] { 0, 74, 120 }, new[] { b[0].Reward, b[1].Reward, b[2].Reward });
-        Assert.Equal("Tow the car to its spot.", b[4].Description);
-        Assert.True(Shows(b[4], missionButtonState.unlockedDrivenSilver));
+        Assert.True(Shows(buttons[0], missionButtonState.unlockedDrivenGold) && Shows(buttons[1], missionButtonState.unlockedDrivenBronze));
+        Assert.True(Shows(buttons[2], missionButtonState.unlocked) && Shows(buttons[3], missionButtonState.blockedWithoutVideo));
+        Assert.False(Shows(buttons[3], missionButtonState.blockedWithVideo));
+        Assert.Equal(new[] { 0, 74, 120 }, new[] { buttons[0].Reward, buttons[1].Reward, buttons[2].Reward });
+        Assert.Equal("Tow the car to its spot.", buttons[4].Description);
+        Assert.True(Shows(buttons[4], missionButtonState.unlockedDrivenSilver));
         Assert.All(Enum.GetValues<IAPItemID>(), item => Assert.False(StoreManager.Instance.ItemOrDependenciesPurchaseCheck(item)));
         Assert.Equal("level02", GameSettings.Instance.levelSettings.LevelName);
-        Assert.True(Shows(b[1], missionButtonState.unlockedSelected));
+        Assert.True(Shows(buttons[1], missionButtonState.unlockedSelected));
 
-        b[0].ClickButton();
+        buttons[0].ClickButton();
         Assert.Equal("level01", GameSettings.Instance.levelSettings.LevelName);
-        Assert.True(Shows(b[0], missionButtonState.unlockedSelected) && !Shows(b[1], missionButtonState.unlockedSelected));
+        Assert.True(Shows(buttons[0], missionButtonState.unlockedSelected) && !Shows(buttons[1], missionButtonState.unlockedSelected));
 
         RemotePrefsAgent.SetString("level03isLockedStateHard", "unlocked");
         RemotePrefsAgent.SetString("level05isLockedStateHard", "blocked");
         MissionsManager.instance.RefreshBasedOnGameDifficulty(GameDifficulty.Hard);
-        Assert.Equal(100, b[0].Reward);
-        Assert.True(Shows(b[0], missionButtonState.unlocked) && Shows(b[2], missionButtonState.unlocked));
+        Assert.Equal(100, buttons[0].Reward);
+        Assert.True(Shows(buttons[0], missionButtonState.unlocked) && Shows(buttons[2], missionButtonState.unlocked));
         Assert.Equal("level03", GameSettings.Instance.levelSettings.LevelName);
     }
 
@@ -100,7 +100,7 @@ public class MenusTests : TestScene, IDisposable
         RemotePrefsAgent.SetString("played", "yes");
         NativeDataStorage.Restart();
         SaveScore("level06", VehicleType.Car1, missionButtonState.locked, 0);
-        var b = StartMissions();
+        var buttons = StartMissions();
         foreach (GameDifficulty difficulty in Enum.GetValues(typeof(GameDifficulty)))
         {
             Assert.Equal("unlocked", RemotePrefsAgent.GetString("level01isLockedState" + difficulty));
@@ -109,11 +109,11 @@ public class MenusTests : TestScene, IDisposable
         Assert.Equal("level01", GameSettings.Instance.levelSettings.LevelName);
 
         GarageConfigDataManager.Instance.Config.SelectVehicle(VehicleType.Car1);
-        Assert.Equal("level06", b[0].LevelName);
-        Assert.True(Shows(b[0], missionButtonState.blockedWithoutVideo));
+        Assert.Equal("level06", buttons[0].LevelName);
+        Assert.True(Shows(buttons[0], missionButtonState.blockedWithoutVideo));
 
         CurrencyMenus.OnSpecificGarageVehicleBought();
-        Assert.True(Shows(b[0], missionButtonState.unlocked));
+        Assert.True(Shows(buttons[0], missionButtonState.unlocked));
         Assert.Equal("unlocked", RemotePrefsAgent.GetString("level06isLockedStateEasy"));
         Assert.Equal("unlocked", RemotePrefsAgent.GetString("level06isLockedStateHard"));
     }
