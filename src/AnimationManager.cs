@@ -129,14 +129,14 @@ public class AnimationManager : MonoBehaviour
         CloseFade();
     }
 
-    public event Action AnimationStared;
+    public event Action AnimationStarted;
     private void OnAnimationStarted()
     {
         isAnimationRunning = true;
 
-        if (AnimationStared != null)
+        if (AnimationStarted != null)
         {
-            AnimationStared();
+            AnimationStarted();
         }
     }
 

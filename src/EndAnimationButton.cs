@@ -18,7 +18,7 @@ public class EndAnimationButton : Button
     {
         base.Start();
         AnimationManager.Instance.AnimationEnded += OnAnimationEnded;
-        AnimationManager.Instance.AnimationStared += OnAnimationStarted;
+        AnimationManager.Instance.AnimationStarted += OnAnimationStarted;
         AnimationManager.Instance.FadeOutStarted += OnAnimationStarted;
 
         buttonCollider = GetComponent<Collider>();
@@ -33,7 +33,7 @@ public class EndAnimationButton : Button
         if (AnimationManager.Instance != null)
         {
             AnimationManager.Instance.AnimationEnded -= OnAnimationEnded;
-            AnimationManager.Instance.AnimationStared -= OnAnimationStarted;
+            AnimationManager.Instance.AnimationStarted -= OnAnimationStarted;
             AnimationManager.Instance.FadeOutStarted -= OnAnimationStarted;
         }
 

@@ -91,7 +91,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
         }
         else
         {
-            GameManager.Instance.LevelLoaded += HandleVehicleLoaded;
+            GameManager.Instance.LevelLoaded += HandleLevelLoaded;
         }
 
          if (counter == null && CheckPointCounter.instance != null)
@@ -110,10 +110,10 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
         }
     }
 
-    void HandleVehicleLoaded()
+    void HandleLevelLoaded()
     {
         // Unsubscribe first so the handler runs only once per checkpoint.
-        GameManager.Instance.LevelLoaded -= HandleVehicleLoaded;
+        GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
 
         // Fills the cached placement, outline frame and arrow references before the frame color is
         // set, since SetVehiclePlacementFrameColor returns early without an outline frame.
@@ -330,7 +330,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
 
         if (GameManager.Instance != null)
         {
-            GameManager.Instance.LevelLoaded -= HandleVehicleLoaded;
+            GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
         }
 
         if (myExtension != null)
@@ -577,7 +577,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
 
     void CalculateParkingPrecision()
     {
-        ParkingPrecision = CalculatePrecisionMultiplayer();
+        ParkingPrecision = CalculatePrecisionMultiplier();
     }
 
     bool EndZone()
@@ -585,7 +585,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
         return IsInFinishZoneStopped && ParkingPrecision >= requiredPrecision;
     }
 
-    public float CalculatePrecisionMultiplayer()
+    public float CalculatePrecisionMultiplier()
     {
         distances = CalculateDistances(GetTruckPlacement(), GetTrailerPlacement());
         distance = distances.Sum();

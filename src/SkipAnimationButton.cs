@@ -15,7 +15,7 @@ public class SkipAnimationButton : Button
     {
         base.Start();
         AnimationManager.Instance.AnimationEnded += OnAnimationEnded;
-        AnimationManager.Instance.AnimationStared += OnAnimationStarted;
+        AnimationManager.Instance.AnimationStarted += OnAnimationStarted;
         // A fade starting uses the same handler as the end, so the skip button stays hidden during
         // fades.
         AnimationManager.Instance.FadeOutStarted += OnAnimationEnded;
@@ -28,7 +28,7 @@ public class SkipAnimationButton : Button
         if(AnimationManager.Instance != null)
         {
             AnimationManager.Instance.AnimationEnded -= OnAnimationEnded;
-            AnimationManager.Instance.AnimationStared -= OnAnimationStarted;
+            AnimationManager.Instance.AnimationStarted -= OnAnimationStarted;
             AnimationManager.Instance.FadeOutStarted -= OnAnimationEnded;
         }
     }

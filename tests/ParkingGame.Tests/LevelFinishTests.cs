@@ -51,7 +51,7 @@ public class LevelFinishTests : TestScene
         cab.transform.position = new Vector3(3, 0, 0);
         Engine.Tick();
         Engine.Tick();
-        Assert.True(parking.InInFinishZoneStopped);
+        Assert.True(parking.IsInFinishZoneStopped);
         Assert.Equal(0.4f, parking.ParkingPrecision, 3);
         Assert.Equal(0, finishes);
 
@@ -94,7 +94,7 @@ public class LevelFinishTests : TestScene
         Engine.Tick();
         Engine.Tick();
         Assert.True(parking.IsInFinishZone);
-        Assert.False(parking.InInFinishZoneStopped);
+        Assert.False(parking.IsInFinishZoneStopped);
         cab.transform.rotation = Quaternion.Euler(0, 180, 0);
         Engine.Tick();
         Assert.False(parking.IsInFinishZone);

@@ -22,7 +22,7 @@ namespace ParkingGame.Levels
         /// <summary>
         /// True when in the finish zone and the speed is below 0.22.
         /// </summary>
-        public bool InInFinishZoneStopped { get; private set; }
+        public bool IsInFinishZoneStopped { get; private set; }
         public bool IsInFinishZone { get; private set; }
         public bool requireAllPartsInEndZone = true;
 
@@ -72,7 +72,7 @@ namespace ParkingGame.Levels
 
         protected override bool CanEndGame()
         {
-            return InInFinishZoneStopped && ParkingPrecision >= RequiredPrecision;
+            return IsInFinishZoneStopped && ParkingPrecision >= RequiredPrecision;
         }
 
         protected override void EndGame()
@@ -135,11 +135,11 @@ namespace ParkingGame.Levels
         {
             if (GameManager.Instance.Vehicle == null)
             {
-                InInFinishZoneStopped = false;
+                IsInFinishZoneStopped = false;
             }
             else
             {
-                InInFinishZoneStopped = IsInFinishZone && GameManager.Instance.Vehicle.Velocity < 0.22f;
+                IsInFinishZoneStopped = IsInFinishZone && GameManager.Instance.Vehicle.Velocity < 0.22f;
             }
         }
 
@@ -147,7 +147,7 @@ namespace ParkingGame.Levels
         {
             if (IsInFinishZone)
             {
-                ParkingPrecision = CalculatePrecisionMultiplayer();
+                ParkingPrecision = CalculatePrecisionMultiplier();
             }
             else
             {
@@ -155,7 +155,7 @@ namespace ParkingGame.Levels
             }
         }
 
-        public float CalculatePrecisionMultiplayer()
+        public float CalculatePrecisionMultiplier()
         {
             distances = CalculateDistances(GetTruckPlacement(), GetTrailerPlacement());
             distance = distances.Sum();
