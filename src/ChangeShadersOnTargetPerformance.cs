@@ -11,7 +11,7 @@ using ParkingGame.Gameplay;
 	/// </summary>
 	public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerformanceBaseClass {
 		public ShaderQualityCahnge[] shaderQualityChange;
-		private readonly string qualityChagned = "qualityChanged";
+		private readonly string qualityChanged = "qualityChanged";
 		private readonly string deviceTypeChanged = "deviceTypeChanged";
 		/// <summary>
 		/// Maps each shared material to its original shader key, so a swapped material still finds
@@ -105,8 +105,8 @@ using ParkingGame.Gameplay;
 			// quality wins when both are present.
 			shadersPair = new Dictionary<string, Shader>();
 			string value;
-			if (parameters.Keys.Contains (qualityChagned)) {
-				value = parameters[qualityChagned];
+			if (parameters.Keys.Contains (qualityChanged)) {
+				value = parameters[qualityChanged];
 				for (int i = 0; i < shaderQualityChange.Length; i++) {
 					for (int j = 0; j < shaderQualityChange[i].shaderQualityPair.Length; j++) {
 						if (shaderQualityChange[i].shaderQualityPair[j].devicePerformance.ToString() == value) {
@@ -208,7 +208,7 @@ using ParkingGame.Gameplay;
 							Performance.DisabledClassParam newClassParams = new Performance.DisabledClassParam ();
 							newClassParams.performanceClass = shaderQualityChange [i].shaderQualityPair [j].devicePerformance;
 							newClassParams.parameters = new Dictionary<string, string> ();
-							newClassParams.parameters [qualityChagned] = shaderQualityChange [i].shaderQualityPair [j].devicePerformance.ToString ();
+							newClassParams.parameters [qualityChanged] = shaderQualityChange [i].shaderQualityPair [j].devicePerformance.ToString ();
 							classParams.Add (newClassParams);
 						}
 					}

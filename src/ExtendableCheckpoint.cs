@@ -609,7 +609,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
     private float[] CalculateAngles(GameObject truckPlacement, GameObject[] trailerPlacement)
     {
         float cab = 0;
-        float tailer = 0f;
+        float trailer = 0f;
 
         if (GameManager.Instance.Vehicle != null)
         {
@@ -625,16 +625,16 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
             {
                 sum += Vector3.Angle(GameManager.Instance.Trailers[i].transform.forward, trailerPlacement[i].transform.forward);
             }
-            tailer = sum / GameManager.Instance.Trailers.Length;
+            trailer = sum / GameManager.Instance.Trailers.Length;
         }
         else
         {
             // Without trailers the cab angle counts twice, so the sum stays comparable to
             // maxApproachAngle.
-            tailer = cab;
+            trailer = cab;
         }
 
-        return new float[] { cab, tailer };
+        return new float[] { cab, trailer };
     }
 
     public float[] CalculateDistances()
@@ -667,7 +667,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
     private float[] CalculateDistances(GameObject truckPlacement, GameObject[] trailerPlacement)
     {
         float cab = 0;
-        float tailer = 0f;
+        float trailer = 0f;
 
         Vector3 truckPosition = GameManager.Instance.Vehicle.transform.position;
         // Heights are zeroed so only ground-plane offset counts.
@@ -691,7 +691,7 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
                 neededTrailerPlacementPos.y = 0;
                 sum += Vector3.Distance(trailerPosition, neededTrailerPlacementPos);
             }
-            tailer = sum / GameManager.Instance.Trailers.Length;
+            trailer = sum / GameManager.Instance.Trailers.Length;
         }
         else
         {
@@ -699,11 +699,11 @@ public class ExtendableCheckpoint : Waypoint, IParkingPoint
             // with no trailer the second term stays 0.
             if (GameManager.Instance.Trailer != null)
             {
-                tailer = cab;
+                trailer = cab;
             }
         }
 
-        return new float[] { cab, tailer };
+        return new float[] { cab, trailer };
     }
 
 

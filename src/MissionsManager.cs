@@ -241,7 +241,7 @@ public class MissionsManager : MonoBehaviour
 			Debug.LogError("vehicleIndex" + vehicleIndex);
 			Debug.LogError("levels.Length" + levels.Length);
 			Debug.LogError("**********************" + scoreData[5 * vehicleIndex + i].StarCount + " " + scoreData[5 * vehicleIndex + i].LevelState + " " + RemotePrefsAgent.GetString(levels[5 * vehicleIndex + i] + "isLockedState" + gameDifficulty));
-			InjectLevelDataToMisisonButton(levels[5 * vehicleIndex + i], missionButtons[i], scoreData[5 * vehicleIndex + i]);
+			InjectLevelDataToMissionButton(levels[5 * vehicleIndex + i], missionButtons[i], scoreData[5 * vehicleIndex + i]);
 		}
 		RefreshLevelsBlockingObject();
 		SetCurrentHighlitedMission();
@@ -469,7 +469,7 @@ public class MissionsManager : MonoBehaviour
 		int vehicleIndex = (int)getCurrentCarIndex();
 		for (int i = 0; i < missionButtons.Count; i++)
 		{
-			InjectLevelDataToMisisonButton(levels[5 * vehicleIndex + i], missionButtons[i], scoreData[5 * vehicleIndex + i]);
+			InjectLevelDataToMissionButton(levels[5 * vehicleIndex + i], missionButtons[i], scoreData[5 * vehicleIndex + i]);
 		}
 		RefreshLevelsBlockingObject();
 		SetCurrentHighlitedMission();
@@ -515,7 +515,7 @@ public class MissionsManager : MonoBehaviour
 	/// Copies one level's saved score data and config values onto a button. Missing config falls
 	/// back to "N/A", a reward of 0 and a distance of 0.
 	/// </summary>
-	private void InjectLevelDataToMisisonButton(string name, MissionButton missionButton, LevelScoreData data)
+	private void InjectLevelDataToMissionButton(string name, MissionButton missionButton, LevelScoreData data)
 	{
 		missionButton.State = data.LevelState;
 		missionButton.LevelName = name;

@@ -40,7 +40,7 @@ public class VehicleParticleChanger : MonoBehaviour {
     /// <summary>
     /// The last collider object hit; the ground is checked again only when this changes.
     /// </summary>
-    GameObject lastChacekdObject;
+    GameObject lastCheckedObject;
     GroundTypeParticle lastUsedParticle;
     private const int framesPerRaycast = 30;
 
@@ -74,8 +74,8 @@ public class VehicleParticleChanger : MonoBehaviour {
          if (Physics.Raycast(this.transform.position, -transform.up, out hit, 1, checkMask.value))
          {
             // Hitting the same object keeps the current particle and skidmarks.
-            if (hit.collider.gameObject != lastChacekdObject) {
-                lastChacekdObject = hit.collider.gameObject;
+            if (hit.collider.gameObject != lastCheckedObject) {
+                lastCheckedObject = hit.collider.gameObject;
                 
                 Renderer renderer = hit.collider.gameObject.GetComponent<Renderer>();
                 

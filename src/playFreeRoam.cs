@@ -87,7 +87,7 @@ public class PlayFreeRoam : MonoBehaviour
 		// Checks vehicle types 0 to 9 only. A type without an IAP mapping never counts as owned.
 		for (int i = 0; i < 10; i++)
 		{
-			if (CheckVehcileUnlocked((VehicleType)i, out _iapID))
+			if (CheckVehicleUnlocked((VehicleType)i, out _iapID))
 			{
 				count++;
 			}
@@ -95,13 +95,13 @@ public class PlayFreeRoam : MonoBehaviour
 		return count;
 	}
 
-	private bool CheckVehcileUnlocked(VehicleType v)
+	private bool CheckVehicleUnlocked(VehicleType v)
 	{
 		IAP.IAPItemID _iapID;
-		return CheckVehcileUnlocked(v, out _iapID);
+		return CheckVehicleUnlocked(v, out _iapID);
 	}
 
-	private bool CheckVehcileUnlocked(VehicleType v, out IAP.IAPItemID iap)
+	private bool CheckVehicleUnlocked(VehicleType v, out IAP.IAPItemID iap)
 	{
 		if (IAP.IAPStoreData.vehiclesToIAPsMap.TryGetValue(v, out iap) && IAP.StoreManager.Instance.ItemOrDependenciesPurchaseCheck(iap))
 		{
@@ -133,7 +133,7 @@ public class PlayFreeRoam : MonoBehaviour
 		VehicleType vehicleType = Garage.GarageVehiclesList.Instance.CurrentGarageVehicle.vehicleType;
 		// Car0 is always allowed. Any other vehicle must be owned through its IAP; otherwise the
 		// tap does nothing.
-		if (vehicleType == VehicleType.Car0 || CheckVehcileUnlocked(vehicleType))
+		if (vehicleType == VehicleType.Car0 || CheckVehicleUnlocked(vehicleType))
 		{
 			GameSettings.Instance.levelSettings.LevelName = "FreeRoam";
 			GameSettings.Instance.levelSettings.GameMode = GameMode.Sandbox;

@@ -235,12 +235,12 @@ namespace ParkingGame.Levels
             var tempVehiclePosition = GameManager.Instance.Vehicle.transform.position;
             // Heights are flattened so slopes and ground level do not count as distance.
             tempVehiclePosition.y = 0;
-            var tempTruckPlacementPoition = truckPlacement.transform.position;
-            tempTruckPlacementPoition.y = 0;
+            var tempTruckPlacementPosition = truckPlacement.transform.position;
+            tempTruckPlacementPosition.y = 0;
 
             if (GameManager.Instance.Vehicle != null)
             {
-                truckDistance = Vector3.Distance(tempVehiclePosition, tempTruckPlacementPoition);
+                truckDistance = Vector3.Distance(tempVehiclePosition, tempTruckPlacementPosition);
             }
             if (GameManager.Instance.Trailers != null)
             {
