@@ -24,7 +24,7 @@ public class MissionsManager : MonoBehaviour
 	/// <summary>
 	/// Read from config and clamped to at least 1, but nothing shown here uses it afterwards.
 	/// </summary>
-	private int tmpInterval;
+	private int levelUnlockInterval;
 
 	private string[] levels;
 
@@ -45,7 +45,7 @@ public class MissionsManager : MonoBehaviour
 
 	private void Start()
 	{
-		tmpInterval = 5;
+		levelUnlockInterval = 5;
 		gameMode = GameMode.Template;
 		gameDifficulty = getCurrentGameDifficulty();
 		levels = LevelDataManager.Instance.GetLevelList(gameMode);
@@ -53,10 +53,10 @@ public class MissionsManager : MonoBehaviour
 		// positive interval.
 		if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, SimpleConfigurationParameters.LevelUnlockInterval, out var interval))
 		{
-			tmpInterval = (int)interval;
-			if (tmpInterval <= 0)
+			levelUnlockInterval = (int)interval;
+			if (levelUnlockInterval <= 0)
 			{
-				tmpInterval = 1;
+				levelUnlockInterval = 1;
 			}
 		}
 		Debug.LogError("FirstInit: isFirstInitRequired:[" + PlayerPrefs.GetString("isFirstInitRequired", "True") + "]");
